@@ -10,12 +10,9 @@ using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using System.Web.UI.WebControls.WebParts;
 using DevExpress.Web.ASPxEditors;
-using CrystalDecisions.Shared;
 using System.Data.OleDb;
 using System.Data.Sql;
 using System.Security.Cryptography;
-using DevExpress.Web.ASPxGridView.Export;
-using DevExpress.Web.ASPxGridView;
 using System.Net.NetworkInformation;
 
 

@@ -4,11 +4,8 @@ using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Data.SqlClient;
-using Microsoft.ApplicationBlocks.Data;
 using System.Net.Mail;
 using System.Windows.Forms;
-using IBMSDataAccessLayer;
-using MySql.Data.MySqlClient;
 
 
 public partial class DBEngine

@@ -269,7 +269,6 @@ public partial class DBEngine
 
     #region Last activity in menu
 
-    string actual;
     public string getLastActivity(string BranchId, string ListOfUser, int Count)
     {
         if (Count == 0)

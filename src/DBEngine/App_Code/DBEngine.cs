@@ -12,11 +12,6 @@ using System.Web.UI.HtmlControls;
 
 public partial class DBEngine
 {
-    private static string EscapeSqlLiteral(string value)
-    {
-        return value == null ? null : value.Replace("'", "''");
-    }
-
     // Doing with Email name.First Email id is not there just simple mail with notification...
     public bool SendReportBrportfolio(string emailbdy, string mailid,string  billdate,string Subject,string branchContact)
     {

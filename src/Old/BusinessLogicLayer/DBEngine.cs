@@ -5,8 +5,6 @@ using System.IO;
 using System.Data;
 using System.Data.OleDb;
 using System.Data.SqlClient;
-using Microsoft.Office;
-using Excel;
 
     public partial class DBEngine
     {
