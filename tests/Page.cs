@@ -1,0 +1,41 @@
+using System;
+using System.Configuration;
+using System.Data.SqlClient;
+using System.IO;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// What a page request gives DBEngine: HttpContext.Current with a session, and the database behind it
+public static class Page
+{
+    static Page()
+    {
+        // what the ASP.NET host (Mono's ApplicationHost) sets: the site's folder, which holds its Web.config
+        AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+        AppDomain.CurrentDomain.SetData(".appVPath", "/");
+        AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+    }
+
+    public static HttpSessionState Request(string page = "ERP/management/frmX.aspx")
+    {
+        HttpContext context = new HttpContext(new SimpleWorkerRequest(page, "", TextWriter.Null));
+        SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test",
+            new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+        HttpContext.Current = context;
+        return context.Session;
+    }
+
+    // runs the test's own setup statements against the database
+    public static void Sql(string sql)
+    {
+        using (SqlConnection connection = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
+        {
+            connection.Open();
+            new SqlCommand(sql, connection).ExecuteNonQuery();
+        }
+    }
+}
