@@ -34,3 +34,83 @@ create table tbl_master_branch (
     branch_description varchar(100),
     branch_cpemail varchar(100)
 );
+create table tbl_master_user (
+    user_id integer primary key,
+    user_name varchar(50),
+    user_loginId varchar(50),
+    user_password varchar(50),
+    user_contactId varchar(10),
+    user_group varchar(100),
+    user_lastsegement integer,
+    user_TimeForTickerRefrsh integer,
+    user_superUser varchar(1),
+    user_EntryProfile varchar(10),
+    user_status integer default 0,
+    user_lastIP varchar(50),
+    User_InActive boolean default false,
+    user_leavedate boolean default false
+);
+create table tbl_master_company (
+    cmp_id integer primary key,
+    cmp_internalid varchar(10),
+    cmp_Name varchar(100),
+    cmp_parentid varchar(10)
+);
+create table tbl_master_segment (
+    seg_id integer primary key,
+    seg_name varchar(50)
+);
+create table Master_Exchange (
+    Exchange_ID integer primary key,
+    Exchange_ShortName varchar(20)
+);
+create table Master_ExchangeSegments (
+    ExchangeSegment_ID integer primary key,
+    ExchangeSegment_ExchangeID integer,
+    ExchangeSegment_Code varchar(10)
+);
+-- the segment, company, year and settlement each user last worked in
+create table tbl_trans_LastSegment (
+    ls_userid integer,
+    ls_lastSegment integer,
+    ls_userSegID varchar(10),
+    ls_lastCompany varchar(10),
+    ls_lastFinYear varchar(10),
+    ls_lastSettlementNo varchar(10),
+    ls_lastSettlementType varchar(2),
+    ls_FundsPayinDate datetime,
+    ls_LedgerView varchar(20)
+);
+create table tbl_master_userGroup (
+    grp_id integer primary key,
+    grp_name varchar(50),
+    grp_segmentId integer
+);
+create table tbl_trans_menu (
+    mnu_id integer primary key,
+    mnu_menuName varchar(100),
+    mnu_menuLink varchar(200),
+    mun_parentId integer,
+    mnu_segmentId integer,
+    mnu_image varchar(100)
+);
+create table tbl_trans_access (
+    acc_id serial primary key,
+    acc_userGroupId integer,
+    acc_menuId integer,
+    acc_view varchar(20)
+);
+-- the sections of a form, and the fields of each section
+create table tbl_section (
+    sec_id integer primary key,
+    sec_table_id integer,
+    section_table_name varchar(50)
+);
+create table tbl_master_section (
+    msec_id serial primary key,
+    sec_id integer,
+    field_label varchar(50),
+    table_id integer,
+    field_name varchar(50),
+    field_type varchar(20)
+);

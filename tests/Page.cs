@@ -29,6 +29,20 @@ public static class Page
         return context.Session;
     }
 
+    // the tests' own people, companies, branches, segments, menus and access rights
+    public static void People()
+    {
+        Sql(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "People.sql")));
+    }
+
+    // the ids of a comma-separated list, in order, to compare lists whose order no query fixes
+    public static string[] Ids(object list)
+    {
+        string[] ids = ((string)list).Split(',');
+        Array.Sort(ids);
+        return ids;
+    }
+
     // runs the test's own setup statements against the database
     public static void Sql(string sql)
     {
