@@ -31,12 +31,12 @@ insert into tbl_master_employee (emp_id, emp_contactId, emp_dateofLeaving) value
     (105, 'EMT0000105', null), (106, 'EMT0000106', null), (107, 'EMT0000107', null);
 insert into tbl_trans_employeeCTC (emp_cntId, emp_reportTo, emp_colleague, emp_Organization, emp_branch, emp_effectiveDate, emp_effectiveuntil) values
     ('EMT0000101', 0, 105, 101, 101, '2020-01-01', null),
-    ('EMT0000102', 101, null, 101, 102, '2020-01-01', null),
-    ('EMT0000103', 102, null, 102, 103, '2020-01-01', null),
-    ('EMT0000104', 101, null, 101, 102, '2019-01-01', '2020-06-30'),
+    ('EMT0000102', 101, 0, 101, 102, '2020-01-01', null),
+    ('EMT0000103', 102, 0, 102, 103, '2020-01-01', null),
+    ('EMT0000104', 101, 0, 101, 102, '2019-01-01', '2020-06-30'),
     ('EMT0000105', 0, 101, 102, 102, '2020-01-01', null),
-    ('EMT0000106', 101, null, 101, 101, '2020-01-01', null),
-    ('EMT0000107', 101, null, 101, 101, '2020-01-01', null);
+    ('EMT0000106', 101, 0, 101, 101, '2020-01-01', null),
+    ('EMT0000107', 101, 0, 101, 101, '2020-01-01', null);
 insert into tbl_master_user (user_id, user_name, user_loginId, user_password, user_contactId, user_group, user_lastsegement, user_TimeForTickerRefrsh, user_superUser, user_EntryProfile, user_status, user_lastIP, User_InActive) values
     (201, 'Asha Roy', 'asha', 'Secret1', 'EMT0000101', '101,102', 1, 30, 'N', 'F', 0, null, false),
     (202, 'Bikash Sen', 'bikash', 'Secret2', 'EMT0000102', '102', 4, 30, 'N', 'F', 0, null, false),

@@ -1,5 +1,6 @@
 // Part of the SQL Server stand-in: rewrites the T-SQL that PostgreSQL can't take as it is (TOP n, [name],
-// CONVERT with a style, DATEADD/DATEDIFF's unit, N'..', a number run into a word, @parameters) into
+// CONVERT with a style, DATEADD/DATEDIFF's unit, N'..', a number run into a word, @parameters, '' compared
+// with a date) into
 // PostgreSQL. What PostgreSQL can be taught instead is in compat.sql.
 using System;
 using System.Collections.Generic;
@@ -151,6 +152,10 @@ static class Rewriter
             }
             else if (Is(token, "N") && i + 1 < to && tokens[i + 1].StartsWith("'"))
             {
+            }
+            else if (token == "''" && "=>".IndexOf(sql.ToString().TrimEnd().LastOrDefault()) >= 0)
+            {
+                sql.Append("''::text");
             }
             else if (char.IsDigit(token[0]) && i + 1 < to && char.IsLetter(tokens[i + 1][0]))
             {

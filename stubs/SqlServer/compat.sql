@@ -24,6 +24,14 @@ create operator compat.<> (leftarg = text, rightarg = text, function = compat.ci
 create operator compat.~~ (leftarg = text, rightarg = text, function = compat.ci_like, negator = operator(compat.!~~));
 create operator compat.!~~ (leftarg = text, rightarg = text, function = compat.ci_not_like, negator = operator(compat.~~));
 
+-- a date compared with text, where '' stands for 1900-01-01 (the rewriter types '' after = and <> as text)
+create function compat.dt_eq(d timestamp, t text) returns boolean language sql immutable
+as $$ select d operator(pg_catalog.=) coalesce(nullif(t, '')::timestamp, timestamp '1900-01-01') $$;
+create function compat.dt_ne(d timestamp, t text) returns boolean language sql immutable
+as $$ select d operator(pg_catalog.<>) coalesce(nullif(t, '')::timestamp, timestamp '1900-01-01') $$;
+create operator compat.= (leftarg = timestamp, rightarg = text, function = compat.dt_eq);
+create operator compat.<> (leftarg = timestamp, rightarg = text, function = compat.dt_ne);
+
 -- + joins strings; a date plus or minus a number moves it by days
 create operator compat.+ (leftarg = text, rightarg = text, function = pg_catalog.textcat);
 create function compat.add_days(d timestamp, n numeric) returns timestamp language sql immutable
