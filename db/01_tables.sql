@@ -114,3 +114,52 @@ create table tbl_master_section (
     field_name varchar(50),
     field_type varchar(20)
 );
+create table tbl_master_message (
+    msg_Id serial primary key,
+    msg_createuser integer,
+    msg_createdate datetime,
+    msg_targetuser integer,
+    msg_content varchar(2000),
+    msg_messageread integer,
+    msg_sourceid integer,
+    msg_updateddate datetime,
+    msg_parent_msg_Id integer,
+    CreateDate datetime,
+    CreateUser integer,
+    LastModifyDate datetime,
+    LastModifyUser integer
+);
+create table tbl_master_message_backup (like tbl_master_message);
+create table Master_MainAccount (
+    MainAccount_ReferenceID serial primary key,
+    MainAccount_AccountType varchar(20),
+    MainAccount_BankCashType varchar(20),
+    MainAccount_BankAccountType varchar(20),
+    MainAccount_ExchangeSegment integer,
+    MainAccount_AccountCode varchar(20),
+    MainAccount_AccountGroup varchar(20),
+    MainAccount_Name varchar(100),
+    MainAccount_BankAcNumber varchar(30),
+    MainAccount_SubLedgerType varchar(20),
+    MainAccount_IsTDS varchar(1),
+    MainAccount_TDSRate numeric(6,2),
+    MainAccount_IsFBT varchar(1),
+    MainAccount_FBTRate numeric(6,2),
+    MainAccount_RateOfInterest numeric(6,2),
+    MainAccount_ContactID varchar(10),
+    MainAccount_Nature varchar(20)
+);
+create table Master_SubAccount (
+    SubAccount_ReferenceID serial primary key,
+    SubAccount_MainAcReferenceID integer,
+    SubAccount_Code varchar(20),
+    SubAccount_Name varchar(100),
+    SubAccount_IsTDS varchar(1),
+    SubAccount_TDSRate numeric(6,2),
+    SubAccount_IsFBT varchar(1),
+    SubAccount_FBTRate numeric(6,2),
+    SubAccount_RateOfInterest numeric(6,2),
+    SubAccount_ContactID varchar(10),
+    CreateDate datetime,
+    CreateUser integer
+);
