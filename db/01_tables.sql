@@ -163,3 +163,62 @@ create table Master_SubAccount (
     CreateDate datetime,
     CreateUser integer
 );
+create table Trans_AccountsLedger (
+    AccountsLedger_ID serial primary key,
+    AccountsLedger_TransactionDate datetime,
+    AccountsLedger_FinYear varchar(10),
+    AccountsLedger_CompanyID varchar(10),
+    AccountsLedger_ExchangeSegmentID integer,
+    AccountsLedger_MainAccountID varchar(20),
+    AccountsLedger_SubAccountID varchar(20),
+    AccountsLedger_TransactionType varchar(20),
+    AccountsLedger_AmountCr numeric(18,2) default 0,
+    AccountsLedger_AmountDr numeric(18,2) default 0,
+    AccountsLedger_Currency integer
+);
+create table Tbl_Master_Exchange (
+    Exh_CntId varchar(10) primary key,
+    Exh_ShortName varchar(20)
+);
+create table Tbl_Master_CompanyExchange (
+    Exch_InternalID integer primary key,
+    Exch_CompID varchar(20),
+    Exch_ExchID varchar(10),
+    Exch_SegmentID varchar(10),
+    Exch_TMCode varchar(20),
+    exch_membershipType varchar(20)
+);
+create table Master_ProductTypes (
+    ProductType_ID integer primary key,
+    ProductType_Name varchar(50),
+    ProductType_Code varchar(10)
+);
+create table Master_ProductSubTypes (
+    ProductSubType_ID integer primary key,
+    ProductSubType_Name varchar(50),
+    ProductSubType_ApplicableType integer
+);
+create table Master_Products (
+    Products_ID integer primary key,
+    Products_Name varchar(100),
+    Products_ProductTypeID integer,
+    ProductSubType_ApplicableType integer
+);
+create table Master_Equity (
+    Equity_SeriesID integer primary key,
+    Equity_ExchSegmentID integer,
+    Equity_TickerSymbol varchar(20),
+    Equity_Series varchar(10),
+    Equity_EffectUntil datetime,
+    Equity_StrikePrice numeric(18,4)
+);
+create table Master_Commodity (
+    Commodity_ProductSeriesID varchar(20) primary key,
+    Commodity_ExchangeSegmentID integer,
+    Commodity_Exchange integer,
+    Commodity_TickerSymbol varchar(20),
+    Commodity_Identifier varchar(20),
+    Commodity_TickerSeries varchar(20),
+    Commodity_StrikePrice numeric(18,4),
+    Commodity_EffectiveDate datetime
+);

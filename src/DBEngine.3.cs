@@ -261,7 +261,7 @@ public partial class DBEngine
         {
             strProductTypeIDS = "5,8,10";
         }
-        System.Data.DataTable oDt = GetDataTable("Master_ProductTypes", "ProductType_ID,Ltrim(Rtrim(ProductType_Name)),Ltrim(Rtrim(Ltrim(ProductType_Code))", "ProductType_ID in (" + strProductTypeIDS + ")");
+        System.Data.DataTable oDt = GetDataTable("Master_ProductTypes", "ProductType_ID,Ltrim(Rtrim(ProductType_Name)),Ltrim(Rtrim(Ltrim(ProductType_Code)))", "ProductType_ID in (" + strProductTypeIDS + ")");
         return oDt;
     }
 
@@ -285,7 +285,7 @@ public partial class DBEngine
         {
             strProductTypeIDS = "5,8,10";
         }
-        System.Data.DataTable oDt = GetDataTable("Master_ProductTypes", "ProductType_ID,Ltrim(Rtrim(ProductType_Name)),Ltrim(Rtrim(Ltrim(ProductType_Code))", "ProductType_ID in (" + strProductTypeIDS + ")");
+        System.Data.DataTable oDt = GetDataTable("Master_ProductTypes", "ProductType_ID,Ltrim(Rtrim(ProductType_Name)),Ltrim(Rtrim(Ltrim(ProductType_Code)))", "ProductType_ID in (" + strProductTypeIDS + ")");
         return oDt;
     }
 
@@ -309,7 +309,7 @@ public partial class DBEngine
         {
             strProductTypeIDS = "6,9,11";
         }
-        System.Data.DataTable oDt = GetDataTable("Master_ProductTypes", "ProductType_ID,Ltrim(Rtrim(ProductType_Name)),Ltrim(Rtrim(Ltrim(ProductType_Code))", "ProductType_ID in (" + strProductTypeIDS + ")");
+        System.Data.DataTable oDt = GetDataTable("Master_ProductTypes", "ProductType_ID,Ltrim(Rtrim(ProductType_Name)),Ltrim(Rtrim(Ltrim(ProductType_Code)))", "ProductType_ID in (" + strProductTypeIDS + ")");
         return oDt;
     }
 
@@ -333,7 +333,7 @@ public partial class DBEngine
         {
             strProductTypeIDS = "6,9,11";
         }
-        System.Data.DataTable oDt = GetDataTable("Master_ProductTypes", "ProductType_ID,Ltrim(Rtrim(ProductType_Name)),Ltrim(Rtrim(Ltrim(ProductType_Code))", "ProductType_ID in (" + strProductTypeIDS + ")");
+        System.Data.DataTable oDt = GetDataTable("Master_ProductTypes", "ProductType_ID,Ltrim(Rtrim(ProductType_Name)),Ltrim(Rtrim(Ltrim(ProductType_Code)))", "ProductType_ID in (" + strProductTypeIDS + ")");
         return oDt;
     }
 
