@@ -222,3 +222,100 @@ create table Master_Commodity (
     Commodity_StrikePrice numeric(18,4),
     Commodity_EffectiveDate datetime
 );
+create table tbl_master_email (
+    eml_id serial primary key,
+    eml_cntId varchar(20),
+    eml_type varchar(20),
+    eml_email varchar(100),
+    eml_ccemail varchar(100),
+    eml_status varchar(1)
+);
+create table tbl_master_groupmaster (
+    gpm_id integer primary key,
+    gpm_code varchar(20),
+    gpm_emailid varchar(100),
+    gpm_ccemailid varchar(100)
+);
+create table Trans_Emails (
+    Emails_ID bigserial primary key,
+    Emails_SenderEmailID varchar(100),
+    Emails_Subject varchar(500),
+    Emails_Content text,
+    Emails_HasAttachement varchar(1),
+    Emails_CreateApplication integer,
+    Emails_CreateUser integer,
+    Emails_CreateDateTime datetime,
+    Emails_Type varchar(1),
+    Emails_CompanyID varchar(10),
+    Emails_Segment varchar(50)
+);
+create table Trans_EmailRecipients (
+    EmailRecipients_ID serial primary key,
+    EmailRecipients_MainID bigint,
+    EmailRecipients_ContactLeadID varchar(20),
+    EmailRecipients_ActivityID varchar(100),
+    EmailRecipients_RecipientEmailID varchar(100),
+    EmailRecipients_RecipientType varchar(3),
+    EmailRecipients_SendDateTime datetime,
+    EmailRecipients_Status varchar(1),
+    EmailRecipients_SentDateTime datetime,
+    EmailRecipients_AttemptNumber integer,
+    EmailRecipients_LastUpdateDateTime datetime
+);
+create table Trans_EmailAttachment (
+    EmailAttachment_ID serial primary key,
+    EmailAttachment_MainID bigint,
+    EmailAttachment_Path varchar(500)
+);
+create table Master_CdslClients (
+    CdslClients_BenAccountNumber varchar(16) primary key,
+    CdslClients_FirstHolderName varchar(100)
+);
+create table Master_NsdlClients (
+    NsdlClients_BenAccountID varchar(16) primary key,
+    NsdlClients_BenFirstHolderName varchar(100)
+);
+-- what a template's reserved words are filled from
+alter table tbl_master_contact add cnt_salutation varchar(10), add cnt_dOB datetime, add cnt_clientAgreementDate datetime, add cnt_PAN varchar(20);
+create table tbl_master_address (
+    add_id serial primary key,
+    add_cntId varchar(20),
+    add_address1 varchar(100),
+    add_address2 varchar(100),
+    add_address3 varchar(100),
+    add_city varchar(50),
+    add_state varchar(50),
+    add_country varchar(50),
+    add_pin varchar(10)
+);
+create table tbl_master_phonefax (
+    phf_id serial primary key,
+    phf_cntId varchar(20),
+    phf_type varchar(10),
+    phf_countryCode varchar(5),
+    phf_areaCode varchar(10),
+    phf_phoneNumber varchar(20)
+);
+create table master_templateDetails (
+    Tmplt_ID integer primary key,
+    TMPLT_USEDFOR varchar(2),
+    TMPLT_CONTENT text
+);
+create table Trans_SignedDocuments (
+    SignedDocuments_ID serial primary key,
+    FinancialYear varchar(10),
+    CompanyID varchar(10),
+    Segment_OR_DPID varchar(20),
+    Segment_Name varchar(50),
+    ContractDate datetime,
+    ContractDate2 datetime,
+    BranchID varchar(10),
+    ContactID_OR_BenAccNumber varchar(20),
+    DocumentType varchar(20),
+    DocumentName varchar(200),
+    DocumentPath varchar(500),
+    CreateUser varchar(10),
+    Signatory varchar(100),
+    RecipientEmailID varchar(100),
+    EmailCreateAppMenuId integer
+);

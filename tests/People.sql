@@ -65,3 +65,15 @@ insert into tbl_trans_menu (mnu_id, mnu_menuName, mnu_menuLink, mun_parentId, mn
     (311, 'Ledger', 'frmLedger.aspx', 0, 4, '');
 insert into tbl_trans_access (acc_userGroupId, acc_menuId, acc_view) values
     (101, 301, 'All'), (101, 302, 'Modify'), (101, 303, null), (101, 304, 'View'), (101, 305, 'View'), (102, 311, 'View');
+
+delete from tbl_master_email where eml_cntId like 'EMT%' or eml_cntId like '12010900%' or eml_cntId like 'IN300214%';
+delete from tbl_master_groupmaster where gpm_id between 101 and 199;
+insert into tbl_master_email (eml_cntId, eml_type, eml_email, eml_ccemail, eml_status) values
+    ('EMT0000101', 'Official', 'asha@erp.test', null, null),
+    ('EMT0000102', 'Official', 'bikash@erp.test', 'bikash.cc@erp.test', 'Y'),
+    ('EMT0000103', 'Personal', 'chitra@home.test', null, 'N'),
+    ('EMT0000103', 'Official', 'chitra@erp.test', null, null),
+    ('1201090000012345', 'Official', 'ravi@client.test', null, null),
+    ('IN30021410001234', 'Official', 'meera@client.test', 'meera.cc@client.test', null);
+insert into tbl_master_groupmaster (gpm_id, gpm_code, gpm_emailid, gpm_ccemailid) values
+    (101, 'GRP1', 'group1@erp.test', 'group1.cc@erp.test'), (102, 'GRP2', 'group2@erp.test', '');

@@ -204,6 +204,7 @@ class Session
     }
 
     // A stored procedure is a PostgreSQL function of the same name, called with the parameters by name
+    // (lower case, as PostgreSQL keeps the names of a function created without quotes)
     void CallProcedure(TdsWriter w, string procedure, List<Parameter> parameters)
     {
         string name = procedure.Split('.').Last().Trim('[', ']');
@@ -217,7 +218,7 @@ class Session
         {
             throw new PostgresException("Could not find stored procedure '" + name + "'.", "ERROR", "ERROR", "42883");
         }
-        string call = name + "(" + string.Join(", ", parameters.Where(p => !p.Output).Select(p => p.Name.TrimStart('@') + " => " + Rewriter.Literal(p.Value))) + ")";
+        string call = name + "(" + string.Join(", ", parameters.Where(p => !p.Output).Select(p => "\"" + p.Name.TrimStart('@').ToLowerInvariant() + "\" => " + Rewriter.Literal(p.Value))) + ")";
         if (returns == "void")
         {
             Execute(w, "select " + call, DoneInProc, false);
