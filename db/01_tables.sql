@@ -319,3 +319,42 @@ create table Trans_SignedDocuments (
     RecipientEmailID varchar(100),
     EmailCreateAppMenuId integer
 );
+-- a bulk mail template: the code reads its columns by position
+create table tbl_master_bulkmail (
+    bem_id integer primary key,
+    bem_name varchar(50),
+    bem_subject varchar(200),
+    bem_bodyType varchar(1),
+    bem_header varchar(500),
+    bem_body text,
+    bem_footer varchar(500),
+    bem_fromEmail varchar(100),
+    bem_fromName varchar(100),
+    bem_createUser integer,
+    bem_createTime datetime,
+    bem_sendLater varchar(1),
+    bem_replyTo varchar(100),
+    bem_cc varchar(100),
+    bem_bcc varchar(100),
+    bem_status varchar(1),
+    bem_lastModifyUser integer,
+    bem_lastModifyTime datetime,
+    bem_remarks varchar(200)
+);
+create table tbl_trans_emailsubscriptionlist (
+    esl_id serial primary key,
+    esl_masterid integer,
+    esl_cntid varchar(20)
+);
+create table tbl_trans_BulkEmail (
+    be_Id serial primary key,
+    be_BulkTemplateId integer,
+    be_status varchar(1),
+    be_send_createTime datetime,
+    be_send_createUser integer
+);
+create table tbl_trans_BulkAttachment (
+    ba_id serial primary key,
+    be_id integer,
+    be_fileAttachment varchar(500)
+);

@@ -570,7 +570,7 @@ public partial class DBEngine
                 string whrclause = " user_loginId='" + (userId ?? "").Replace("'", "''") + "'";
 
                 SetFieldValue("tbl_master_user", Revise, whrclause);
-                System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient("smtp.gmail.com");
+                System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient(ConfigurationSettings.AppSettings["SmtpHost"]);
                 smtp.Credentials = new System.Net.NetworkCredential("mailer@crm-mail.example", "<SMTP_PASSWORD>");
                 smtp.Send(msg);
 

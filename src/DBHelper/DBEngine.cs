@@ -114,7 +114,7 @@ public partial class DBEngine
 
         //********************************************************************************************************
 
-        SmtpClient smtp = new SmtpClient("smtp.gmail.com");
+        SmtpClient smtp = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpHost"]);
         smtp.Port = 587;
         smtp.Credentials = new System.Net.NetworkCredential("bulkmail.sender@example.com", "SMTP_PASSWORD_PLACEHOLDER");
         smtp.EnableSsl = true;

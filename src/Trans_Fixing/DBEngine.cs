@@ -248,7 +248,7 @@ public partial class DBEngine
        
         mail.Body += "</table>";
 
-        SmtpClient smtp = new SmtpClient("smtp.gmail.com");
+        SmtpClient smtp = new SmtpClient(ConfigurationManager.AppSettings["SmtpHost"]);
         smtp.Port = 587;
         smtp.Credentials = new System.Net.NetworkCredential("SMTP_USERNAME", "SMTP_PASSWORD");
         smtp.EnableSsl = true;
