@@ -16,7 +16,7 @@ delete from Master_ExchangeSegments where ExchangeSegment_ID = 801 or ExchangeSe
 delete from Trans_AccountsLedger where AccountsLedger_CompanyID = 'COR0000801';
 
 insert into tbl_master_company values (801, 'COR0000801', 'Demo Broking', null), (802, 'COR0000802', 'Demo Commodities', 'COR0000801');
-insert into tbl_master_branch (branch_id, branch_parentId, branch_code, branch_description) values (801, 0, 'KOL', 'Kolkata'), (802, 801, 'HWH', 'Howrah');
+insert into tbl_master_branch (branch_id, branch_parentId, branch_code, branch_description) values (801, 0, 'DKOL', 'Demo Kolkata'), (802, 801, 'DHWH', 'Demo Howrah');
 insert into tbl_master_contact (cnt_internalId, cnt_branchid, cnt_contactType, cnt_shortName, cnt_firstName, cnt_lastName)
     values ('EMX0000801', 801, 'EM', 'RAVI', 'Ravi', 'Ghosh'), ('EMX0000802', 802, 'EM', 'SITA', 'Sita', 'Mitra');
 insert into tbl_master_employee (emp_id, emp_contactId) values (801, 'EMX0000801'), (802, 'EMX0000802');

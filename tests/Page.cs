@@ -26,9 +26,9 @@ public static class Page
         Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(site, "bin")).FullName);
     }
 
-    public static HttpSessionState Request(string page = "ERP/management/frmX.aspx")
+    public static HttpSessionState Request(string page = "/ERP/management/frmX.aspx")
     {
-        HttpContext context = new HttpContext(new SimpleWorkerRequest(page, "", TextWriter.Null));
+        HttpContext context = new HttpContext(new PageRequest(page));
         SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test",
             new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
         HttpContext.Current = context;
@@ -57,5 +57,31 @@ public static class Page
             connection.Open();
             new SqlCommand(sql, connection).ExecuteNonQuery();
         }
+    }
+}
+
+// a request for a page in a folder of the site (SimpleWorkerRequest alone takes pages at the site's root)
+class PageRequest : SimpleWorkerRequest
+{
+    private readonly string page;
+
+    public PageRequest(string page) : base("", "", TextWriter.Null)
+    {
+        this.page = page;
+    }
+
+    public override string GetFilePath()
+    {
+        return page;
+    }
+
+    public override string GetUriPath()
+    {
+        return page;
+    }
+
+    public override string GetPathInfo()
+    {
+        return "";
     }
 }
