@@ -9,7 +9,7 @@ using System.Data.SqlClient;
 public class SQLProcedures
 {
     /// <summary>
-    /// Runs the procedure with the parameters (type I: int) and returns what it selects
+    /// Runs the procedure with the parameters (type I: int, X: XML text) and returns what it selects
     /// </summary>
     public static DataSet SelectProcedureArrDS(string ProcedureName, string[] ParamNames, string[] ParamTypes, string[] ParamValues)
     {
@@ -24,6 +24,10 @@ public class SQLProcedures
                 if (ParamTypes[i] == "I")
                 {
                     oParam.SqlDbType = SqlDbType.Int;
+                }
+                else if (ParamTypes[i] == "X")
+                {
+                    oParam.SqlDbType = SqlDbType.Xml;
                 }
             }
             new SqlDataAdapter(oCommand).Fill(oDS);

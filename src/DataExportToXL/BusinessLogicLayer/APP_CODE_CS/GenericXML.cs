@@ -1,7 +1,5 @@
 using System;
-using System.Configuration;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 
 /// <summary>
@@ -44,22 +42,7 @@ public class GenericXML
     /// </summary>
     public DataSet Save_Records(string ProcedureName, string[] ParamNames, string[] ParamValues, string[] ParamTypes)
     {
-        DataSet oDS = new DataSet();
-        using (SqlConnection oSqlConnection = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
-        {
-            SqlCommand oCommand = new SqlCommand(ProcedureName, oSqlConnection);
-            oCommand.CommandType = CommandType.StoredProcedure;
-            for (int i = 0; i < ParamNames.Length; i++)
-            {
-                SqlParameter oParam = oCommand.Parameters.AddWithValue("@" + ParamNames[i], ParamValues[i]);
-                if (ParamTypes[i] == "X")
-                {
-                    oParam.SqlDbType = SqlDbType.Xml;
-                }
-            }
-            new SqlDataAdapter(oCommand).Fill(oDS);
-        }
-        return oDS;
+        return SQLProcedures.SelectProcedureArrDS(ProcedureName, ParamNames, ParamTypes, ParamValues);
     }
 
     public void Discard_XML(string XMLPath)
