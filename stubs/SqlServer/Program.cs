@@ -3,7 +3,6 @@
 // T-SQL that PostgreSQL can't take into PostgreSQL; compat.sql teaches PostgreSQL the rest.
 // Usage: SqlServer <port> <Npgsql connection string>
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;

@@ -11,9 +11,8 @@ class Session
 {
     // TDS token and message numbers
     const byte Reply = 0x04, ColMetadata = 0x81, Row = 0xD1, Done = 0xFD, DoneProc = 0xFE, DoneInProc = 0xFF,
-        ReturnStatus = 0x79, ReturnValue = 0xAC, Error = 0xAA, LoginAck = 0xAD, EnvChange = 0xE3;
+        ReturnStatus = 0x79, Error = 0xAA, LoginAck = 0xAD, EnvChange = 0xE3;
     const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttn = 0x20, CmdSelect = 0xC1, CmdOther = 0xC3;
-    static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
     readonly TcpClient client;
     readonly NetworkStream stream;
@@ -144,7 +143,7 @@ class Session
         env.Byte(1); env.BVarChar(db.Database); env.BVarChar("");
         w.Byte(EnvChange); w.UShort((ushort)env.Length); w.Bytes(env.ToArray());
         env = new TdsWriter();
-        env.Byte(7); env.Byte((byte)Collation.Length); env.Bytes(Collation); env.Byte(0);
+        env.Byte(7); env.Byte((byte)TdsWriter.Collation.Length); env.Bytes(TdsWriter.Collation); env.Byte(0);
         w.Byte(EnvChange); w.UShort((ushort)env.Length); w.Bytes(env.ToArray());
         WriteDone(w, Done, 0, 0, 0);
     }

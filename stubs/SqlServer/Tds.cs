@@ -9,6 +9,8 @@ using System.Text;
 
 class TdsWriter
 {
+    // SQL_Latin1_General_CP1_CI_AS, SQL Server's default collation
+    public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
     readonly MemoryStream buffer = new MemoryStream();
 
     public int Length { get { return (int)buffer.Length; } }
@@ -18,6 +20,14 @@ class TdsWriter
     public void UShort(ushort v) { Bytes(BitConverter.GetBytes(v)); }
     public void Int(int v) { Bytes(BitConverter.GetBytes(v)); }
     public void Long(long v) { Bytes(BitConverter.GetBytes(v)); }
+
+    // TYPE_INFO of nvarchar(max), whose values go as Plp
+    public void NVarCharMax()
+    {
+        Byte(0xE7);
+        UShort(0xFFFF);
+        Bytes(Collation);
+    }
 
     public void BVarChar(string s)
     {
@@ -194,7 +204,7 @@ class Parameter
             Column.WriteInt(w, TypeInfo[1], Value);
             return;
         }
-        w.Byte(0xE7); w.UShort(0xFFFF); w.Bytes(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 });
+        w.NVarCharMax();
         w.Plp(Value == null ? null : Encoding.Unicode.GetBytes(Convert.ToString(Value, CultureInfo.InvariantCulture)));
     }
 }
@@ -229,7 +239,7 @@ class Column
         else if (type == typeof(float)) { w.Byte(0x6D); w.Byte(4); }
         else if (type == typeof(DateTime)) { w.Byte(0x6F); w.Byte(8); }
         else if (type == typeof(byte[])) { w.Byte(0xA5); w.UShort(0xFFFF); }
-        else { w.Byte(0xE7); w.UShort(0xFFFF); w.Bytes(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }); }
+        else { w.NVarCharMax(); }
         w.BVarChar(name);
     }
 
