@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 
 /// <summary>
 /// Runs a stored procedure whose parameters come as "name|dbtype|size|value|paramtype" fields
+/// (paramtype ExParam: a parameter the procedure takes in)
 /// </summary>
 public class GenericStoreProcedure
 {
