@@ -1,5 +1,5 @@
 // Part of the SQL Server stand-in: rewrites the T-SQL that PostgreSQL can't take as it is (TOP n, [name],
-// CONVERT with a style, DATEADD/DATEDIFF's unit, N'..', a number run into a word, @parameters, '' compared
+// CONVERT with a style, DATEADD/DATEDIFF's unit, a number run into a word, @parameters, '' compared
 // with a date) into
 // PostgreSQL. What PostgreSQL can be taught instead is in compat.sql.
 using System;
@@ -149,9 +149,6 @@ static class Rewriter
             {
                 Parameter p = parameters.FirstOrDefault(x => Is(x.Name, token));
                 sql.Append(p == null ? token : Literal(p.Value));
-            }
-            else if (Is(token, "N") && i + 1 < to && tokens[i + 1].StartsWith("'"))
-            {
             }
             else if (token == "''" && "=>".IndexOf(sql.ToString().TrimEnd().LastOrDefault()) >= 0)
             {

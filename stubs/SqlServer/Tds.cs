@@ -92,87 +92,41 @@ class TdsReader
         p.Output = (Byte() & 0x01) != 0;
         int typeStart = Position;
         byte type = Byte();
-        int length, scale = 0;
         switch (type)
         {
-            case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
+            case 0x26: case 0x6F:
                 Byte();
                 break;
-            case 0x6A: case 0x6C:
-                Position += 2;
-                scale = Byte();
-                break;
-            case 0x2A:
-                scale = Byte();
-                break;
-            case 0xE7: case 0xA7: case 0xEF: case 0xAF:
-                length = UShort();
+            case 0xE7: case 0xA7:
+                UShort();
                 Position += 5;
-                break;
-            case 0xA5: case 0xAD:
-                length = UShort();
-                break;
-            case 0x63: case 0x23:
-                Position += 9;
                 break;
             case 0xF1:
                 Byte();
                 break;
         }
         p.TypeInfo = data.Skip(typeStart).Take(Position - typeStart).ToArray();
-        p.Value = Value(type, p.TypeInfo, scale);
+        p.Value = Value(type, p.TypeInfo);
         return p;
     }
 
-    object Value(byte type, byte[] typeInfo, int scale)
+    // the values the code sends: int, datetime, nvarchar, varchar and xml
+    object Value(byte type, byte[] typeInfo)
     {
         byte[] b;
         switch (type)
         {
             case 0x26:
                 int n = Byte();
-                return n == 0 ? null : n == 1 ? Byte() : n == 2 ? BitConverter.ToInt16(Bytes(2), 0) : n == 4 ? Int() : (object)BitConverter.ToInt64(Bytes(8), 0);
-            case 0x68:
-                return Byte() == 0 ? null : (object)(Byte() != 0);
-            case 0x6D:
-                n = Byte();
-                return n == 0 ? null : n == 4 ? BitConverter.ToSingle(Bytes(4), 0) : (object)BitConverter.ToDouble(Bytes(8), 0);
-            case 0x6E:
-                n = Byte();
-                return n == 0 ? null : n == 4 ? Int() / 10000m : (object)(((long)Int() << 32 | (uint)Int()) / 10000m);
+                return n == 0 ? null : n == 4 ? Int() : (object)BitConverter.ToInt64(Bytes(8), 0);
             case 0x6F:
                 n = Byte();
                 if (n == 0) return null;
-                if (n == 4) return new DateTime(1900, 1, 1).AddDays(UShort()).AddMinutes(UShort());
                 return new DateTime(1900, 1, 1).AddDays(Int()).AddMilliseconds(Math.Round((uint)Int() / 0.3));
-            case 0x6A: case 0x6C:
-                n = Byte();
-                if (n == 0) return null;
-                bool positive = Byte() == 1;
-                decimal d = (decimal)new BigInteger(Bytes(n - 1), true) / (decimal)BigInteger.Pow(10, scale);
-                return positive ? d : -d;
-            case 0x24:
-                n = Byte();
-                return n == 0 ? null : (object)new Guid(Bytes(16));
-            case 0x28:
-                n = Byte();
-                return n == 0 ? null : (object)new DateTime(1, 1, 1).AddDays(Bytes(3).Select((x, i) => x << (8 * i)).Sum());
-            case 0x2A:
-                n = Byte();
-                if (n == 0) return null;
-                b = Bytes(n - 3);
-                long units = b.Select((x, i) => (long)x << (8 * i)).Sum();
-                int days = Bytes(3).Select((x, i) => x << (8 * i)).Sum();
-                return new DateTime(1, 1, 1).AddDays(days).AddTicks(units * (long)Math.Pow(10, 7 - scale));
-            case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
+            case 0xE7: case 0xA7:
                 b = BitConverter.ToUInt16(typeInfo, 1) == 0xFFFF ? Plp() : ReadShortValue();
-                if (b == null || type == 0xA5 || type == 0xAD) return b;
-                return type == 0xE7 || type == 0xEF ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
-            case 0x63: case 0x23:
-                n = Int();
-                if (n == -1) return null;
-                b = Bytes(n);
-                return type == 0x63 ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
+                if (b == null) return null;
+                return type == 0xE7 ? Encoding.Unicode.GetString(b) : Encoding.Latin1.GetString(b);
             case 0xF1:
                 b = Plp();
                 return b == null ? null : Encoding.Unicode.GetString(b).TrimStart('\uFEFF');
@@ -210,6 +164,7 @@ class Parameter
 }
 
 // a result column in the TDS type that SqlClient reads back as the .NET type PostgreSQL gave
+// (int, bigint, boolean, numeric, timestamp; text for the rest)
 class Column
 {
     readonly string name;
@@ -229,16 +184,13 @@ class Column
     public void WriteMetadata(TdsWriter w)
     {
         w.Int(0); w.UShort(1);
-        if (type == typeof(int) || type == typeof(short) || type == typeof(long))
+        if (type == typeof(int) || type == typeof(long))
         {
-            w.Byte(0x26); w.Byte((byte)(type == typeof(int) ? 4 : type == typeof(short) ? 2 : 8));
+            w.Byte(0x26); w.Byte((byte)(type == typeof(int) ? 4 : 8));
         }
         else if (type == typeof(bool)) { w.Byte(0x68); w.Byte(1); }
         else if (type == typeof(decimal)) { w.Byte(0x6A); w.Byte(17); w.Byte(38); w.Byte((byte)scale); }
-        else if (type == typeof(double)) { w.Byte(0x6D); w.Byte(8); }
-        else if (type == typeof(float)) { w.Byte(0x6D); w.Byte(4); }
         else if (type == typeof(DateTime)) { w.Byte(0x6F); w.Byte(8); }
-        else if (type == typeof(byte[])) { w.Byte(0xA5); w.UShort(0xFFFF); }
         else { w.NVarCharMax(); }
         w.BVarChar(name);
     }
@@ -246,9 +198,9 @@ class Column
     public void WriteValue(TdsWriter w, object value)
     {
         if (value == DBNull.Value) value = null;
-        if (type == typeof(int) || type == typeof(short) || type == typeof(long))
+        if (type == typeof(int) || type == typeof(long))
         {
-            WriteInt(w, type == typeof(int) ? 4 : type == typeof(short) ? 2 : 8, value);
+            WriteInt(w, type == typeof(int) ? 4 : 8, value);
         }
         else if (type == typeof(bool))
         {
@@ -264,19 +216,12 @@ class Column
             units.ToByteArray(true).CopyTo(magnitude, 0);
             w.Byte(17); w.Byte((byte)(d < 0 ? 0 : 1)); w.Bytes(magnitude);
         }
-        else if (type == typeof(double) || type == typeof(float))
-        {
-            if (value == null) { w.Byte(0); return; }
-            byte[] b = type == typeof(double) ? BitConverter.GetBytes((double)value) : BitConverter.GetBytes((float)value);
-            w.Byte((byte)b.Length); w.Bytes(b);
-        }
         else if (type == typeof(DateTime))
         {
             if (value == null) { w.Byte(0); return; }
             DateTime t = (DateTime)value;
             w.Byte(8); w.Int((t.Date - new DateTime(1900, 1, 1)).Days); w.Int((int)Math.Round(t.TimeOfDay.TotalMilliseconds * 0.3));
         }
-        else if (type == typeof(byte[])) { w.Plp((byte[])value); }
         else { w.Plp(value == null ? null : Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture))); }
     }
 
