@@ -43,11 +43,7 @@ begin
         attached text path 'Emails_HasAttachement', app text path 'Emails_CreateApplication', creator text path 'Emails_CreateUser',
         kind text path 'Emails_Type', company text path 'Emails_CompanyID', segment text path 'Emails_Segment')
     loop
-        insert into Trans_Emails (Emails_SenderEmailID, Emails_Subject, Emails_Content, Emails_HasAttachement, Emails_CreateApplication,
-            Emails_CreateUser, Emails_CreateDateTime, Emails_Type, Emails_CompanyID, Emails_Segment)
-        values (e.sender, e.subject, e.content, e.attached, nullif(e.app, '')::integer, nullif(e.creator, '')::integer, getdate(),
-            e.kind, e.company, e.segment)
-        returning Emails_ID into NewEmailID;
+        NewEmailID := InsertTransEmail(e.sender, e.subject, e.content, e.attached, e.app, e.creator, e.kind, e.company, e.segment);
         insert into Trans_EmailRecipients (EmailRecipients_MainID, EmailRecipients_ContactLeadID, EmailRecipients_ActivityID,
             EmailRecipients_RecipientEmailID, EmailRecipients_RecipientType, EmailRecipients_Status, EmailRecipients_AttemptNumber)
         select NewEmailID, r.contact, r.activity, r.email, r.kind, r.status, nullif(r.attempt, '')::integer
