@@ -19,7 +19,8 @@ public class MessageTests
             " (501, 201, '2026-12-01 09:00', 202, 'Please call the client', null)," +
             " (502, 202, '2026-12-03 10:00', 201, 'Called, he wants a visit', 501)," +
             " (503, 201, '2026-12-08 11:00', 202, 'Visit on Friday', 502)," +
-            " (504, 201, '2026-12-09 12:00', 203, 'Unrelated', null)");
+            " (504, 201, '2026-12-09 12:00', 203, 'Unrelated', null)," +
+            " (505, 203, '2026-12-09 13:00', 201, 'Noted', 504), (506, 203, '2026-12-09 14:00', 201, 'And thanks', 505)");
         File.Delete(File201);
     }
 
@@ -47,15 +48,22 @@ public class MessageTests
         Assert.Equal("Called, he wants a visit", archive.SelectSingleNode("/Message/D12.03.2026/U201/M502/Content").InnerText);
         Assert.Equal("0", archive.SelectSingleNode("/Message/D12.01.2026/U202/M501/ParentId").InnerText);
 
-        Assert.Equal("Done", oDBEngine.transfertDataToXml("504"));
+        Assert.Equal("Done", oDBEngine.transfertDataToXml("506"));
         archive.Load(File201);
         Assert.Equal("Unrelated", archive.SelectSingleNode("/Message/D12.09.2026/U203/M504/Content").InnerText);
+        Assert.Equal("Noted", archive.SelectSingleNode("/Message/D12.09.2026/U201/M505/Content").InnerText);
+        Assert.Equal("505", archive.SelectSingleNode("/Message/D12.09.2026/U201/M506/ParentId").InnerText);
         Assert.Equal(4, archive.DocumentElement.ChildNodes.Count);
+        Assert.Equal(2, archive.SelectSingleNode("/Message/D12.09.2026").ChildNodes.Count);
+
+        // an id that is not there ends the chain: no rows, and no chain left over from the calls above
+        Assert.Equal("", oDBEngine.transfertDataToXml("599"));
     }
 
     [Fact]
     public void TransferToBackupMessageMovesTheMessageAndItsParents()
     {
+        Assert.Equal("", oDBEngine.transferToBackupMessage("599"));
         Assert.Equal("Done", oDBEngine.transferToBackupMessage("502"));
         Assert.Equal(2, oDBEngine.getCount("tbl_master_message_backup", "msg_Id in (501, 502)"));
         Assert.Equal(0, oDBEngine.getCount("tbl_master_message", "msg_Id in (501, 502)"));

@@ -54,6 +54,8 @@ public class ReadRowsTests
     {
         string[,] groups = oDBEngine.GetGroupFieldValue("(select * from tbl_master_branch where branch_code like 'RD%') b", "branch_parentId, count(*)", "branch_parentId order by branch_parentId", "branch_parentId", 2);
         Assert.Equal(new[,] { { "0", "1" }, { "901", "2" } }, groups);
+        Assert.Equal("n", oDBEngine.GetGroupFieldValue("(select * from tbl_master_branch where branch_code='none') b", "branch_parentId", "branch_parentId", "branch_parentId", 1)[0, 0]);
+        Assert.Equal(3, oDBEngine.getCount("tbl_master_branch", "branch_code like 'RD%'"));
     }
 
     [Fact]

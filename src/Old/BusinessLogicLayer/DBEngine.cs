@@ -538,6 +538,7 @@ using System.Data.SqlClient;
             {
                 string[,] cjId1 = new string[1, 1];
                 cjId1[0, 0] = "n";
+                oDr.Close();
                 return cjId1;
             }
             oDr.Close();
@@ -1022,40 +1023,45 @@ using System.Data.SqlClient;
                                 doc.Load(filename);
 
                                 #region "Is exists Date Node Process else Creat Many Nodes."
-                                if (doc.SelectSingleNode(@"//" + Result_NewDate) == null)
+                                System.Xml.XmlElement date = (System.Xml.XmlElement)doc.SelectSingleNode(@"//" + Result_NewDate);
+                                if (date == null)
                                 {
 
                                     System.Xml.XmlElement root01 = (System.Xml.XmlElement)doc.SelectSingleNode(@"Message");
-                                    System.Xml.XmlElement date = doc.CreateElement(Result_NewDate);
+                                    date = doc.CreateElement(Result_NewDate);
                                     root01.AppendChild(date);
-                                    System.Xml.XmlElement user = doc.CreateElement(@"U" + dt.Rows[j]["msg_targetuser"].ToString());
-                                    date.AppendChild(user);
-                                    System.Xml.XmlElement msgid = doc.CreateElement(@"M" + dt.Rows[j]["msg_Id"].ToString());
-                                    user.AppendChild(msgid);
-
-                                    System.Xml.XmlElement content = doc.CreateElement("Content");
-                                    content.InnerText = dt.Rows[j]["msg_content"].ToString().Trim();
-                                    msgid.AppendChild(content);
-                                    System.Xml.XmlElement createdate = doc.CreateElement("CreateDate");
-                                    createdate.InnerText = dt.Rows[j]["msg_createdate"].ToString().Trim();
-                                    msgid.AppendChild(createdate);
-                                    System.Xml.XmlElement messageread = doc.CreateElement("ReadDate");
-                                    messageread.InnerText = dt.Rows[j]["msg_updateddate"].ToString().Trim();
-                                    msgid.AppendChild(messageread);
-                                    System.Xml.XmlElement deletedate = doc.CreateElement("DeleteDate");
-                                    deletedate.InnerText = System.DateTime.Now.ToString().Trim();
-                                    msgid.AppendChild(deletedate);
-                                    System.Xml.XmlElement parentid = doc.CreateElement("ParentId");
-                                    if (dt.Rows[j]["msg_parent_msg_Id"].ToString() != "")
-                                        parentid.InnerText = dt.Rows[j]["msg_parent_msg_Id"].ToString().Trim();
-                                    else
-                                        parentid.InnerText = "0";
-                                    msgid.AppendChild(parentid);
-
-                                    string xmlfile = "..\\Messages\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
-                                    doc.Save(xmlfile.Trim());
-                                    result = "Done";
                                 }
+                                System.Xml.XmlElement user = (System.Xml.XmlElement)date.SelectSingleNode(@"U" + dt.Rows[j]["msg_targetuser"].ToString());
+                                if (user == null)
+                                {
+                                    user = doc.CreateElement(@"U" + dt.Rows[j]["msg_targetuser"].ToString());
+                                    date.AppendChild(user);
+                                }
+                                System.Xml.XmlElement msgid = doc.CreateElement(@"M" + dt.Rows[j]["msg_Id"].ToString());
+                                user.AppendChild(msgid);
+
+                                System.Xml.XmlElement content = doc.CreateElement("Content");
+                                content.InnerText = dt.Rows[j]["msg_content"].ToString().Trim();
+                                msgid.AppendChild(content);
+                                System.Xml.XmlElement createdate = doc.CreateElement("CreateDate");
+                                createdate.InnerText = dt.Rows[j]["msg_createdate"].ToString().Trim();
+                                msgid.AppendChild(createdate);
+                                System.Xml.XmlElement messageread = doc.CreateElement("ReadDate");
+                                messageread.InnerText = dt.Rows[j]["msg_updateddate"].ToString().Trim();
+                                msgid.AppendChild(messageread);
+                                System.Xml.XmlElement deletedate = doc.CreateElement("DeleteDate");
+                                deletedate.InnerText = System.DateTime.Now.ToString().Trim();
+                                msgid.AppendChild(deletedate);
+                                System.Xml.XmlElement parentid = doc.CreateElement("ParentId");
+                                if (dt.Rows[j]["msg_parent_msg_Id"].ToString() != "")
+                                    parentid.InnerText = dt.Rows[j]["msg_parent_msg_Id"].ToString().Trim();
+                                else
+                                    parentid.InnerText = "0";
+                                msgid.AppendChild(parentid);
+
+                                string xmlfile = "..\\Messages\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                                doc.Save(xmlfile.Trim());
+                                result = "Done";
                                 #endregion
                             }
                             else
@@ -1131,6 +1137,10 @@ using System.Data.SqlClient;
                 {
                     list_of_ids = ListId;
                 }
+            }
+            else
+            {
+                list_of_ids = ListId;
             }
             return list_of_ids;
         }
