@@ -532,7 +532,7 @@ public partial class DBEngine
         public string SendMailToUser(string userId)
         {
             string[,] Emails = GetFieldValue("tbl_master_email A, tbl_master_user B", "A.eml_email, B.user_password", "B.user_contactId = A.eml_cntId and A.eml_type ='official ' and B.user_leavedate='true' and B.user_loginId='" + (userId ?? "").Replace("'", "''") + "'", 2);
-            if (Emails != null)
+            if (Emails[0, 0] != "n")
             {
                 System.Net.Mail.MailMessage msg = new System.Net.Mail.MailMessage();
                 msg.From = new System.Net.Mail.MailAddress("mailer@crm-mail.example", "password");

@@ -47,8 +47,8 @@ public class MailTests
         Assert.Contains("Secret2", mail);
         Assert.Contains(password, mail);
 
-        Assert.Throws<FormatException>(() => oDBEngine.SendMailToUser("nobody"));
-        Assert.Throws<FormatException>(() => oDBEngine.SendMailToUser("chitra"));
+        Assert.Equal(" User ID does not exist ", oDBEngine.SendMailToUser("nobody"));
+        Assert.Equal(" User ID does not exist ", oDBEngine.SendMailToUser("chitra"));
         Assert.Single(Sent());
     }
 
