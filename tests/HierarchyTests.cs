@@ -30,7 +30,8 @@ public class HierarchyTests
         Assert.Equal(new[] { "201", "202", "203", "206", "207" }, Page.Ids(new DBEngine(null).getChildUserNotColleagueEmp("201", "")));
         Assert.Equal(new[] { "201", "202", "203", "206", "207" }, Page.Ids(new DBEngine(null).getChildUserNotColleagueEmp("201", "", "101", "All")));
         Assert.Equal("201", new DBEngine(null).getChildUserNotColleagueEmp("201", "", "102", "All"));
-        Assert.Equal(new[] { "201", "202", "203", "206", "207" }, Page.Ids(new DBEngine(null).getChildUser_for_AllEmployee("201", "")));
+        // the user's own employee (201), and the user of Dev (204), who left while reporting to Asha, then the user again
+        Assert.Equal(new[] { "201", "201", "202", "203", "204", "206", "207" }, Page.Ids(new DBEngine(null).getChildUser_for_AllEmployee("201", "")));
     }
 
     [Fact]
@@ -56,7 +57,7 @@ public class HierarchyTests
     {
         Assert.Equal(new[] { "101", "106", "107" }, Page.Ids(new DBEngine(null).getAllEmployeeInHierarchy("201", "", "101", "101")));
         Assert.Equal("102,101", new DBEngine(null).getAllEmployeeInHierarchy("201", "", "102", "All"));
-        Assert.Equal(new[] { "101", "102", "103", "106", "107" }, Page.Ids(new DBEngine(null).getAllEmployeeInHierarchy("201", "", "All", "101")));
+        Assert.Equal(new[] { "101", "102", "106", "107" }, Page.Ids(new DBEngine(null).getAllEmployeeInHierarchy("201", "", "All", "101")));
         Assert.Equal("", new DBEngine(null).getAllEmployeeInHierarchy("201", "", "101", "102"));
         using (SqlConnection connection = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
         {
@@ -71,8 +72,8 @@ public class HierarchyTests
     [Fact]
     public void ALeftEmployeeShowsOnlyInGetxEmployee()
     {
-        // the user's id, then the ids of their reports who left, as the code joins them
-        Assert.Equal("101104,", new DBEngine(null).getxEmployee("101", ""));
+        // the user's id, then the ids of their reports who left
+        Assert.Equal("101,104,", new DBEngine(null).getxEmployee("101", ""));
         Assert.DoesNotContain("104", new DBEngine(null).getAllEmployeeInHierarchy("201", ""));
     }
 

@@ -45,5 +45,6 @@ public class MenuTests
     {
         Assert.Equal("Contact Detail,Contacts,Masters,", oDBEngine.getLastActivity("303", "", 0));
         Assert.Equal("Reports,", oDBEngine.getLastActivity("304", "", 0));
+        Assert.Equal(new[] { "201", "202", "203", "206", "207" }, Page.Ids(oDBEngine.getChildUserNotColleague("201", "")));
     }
 }

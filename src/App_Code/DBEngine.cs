@@ -120,7 +120,7 @@ public partial class DBEngine
             }
         }
 
-        temp += data;
+        temp += "," + data;
         return temp;
     }
 

@@ -269,11 +269,12 @@ public partial class DBEngine
 
     #region Last activity in menu
 
+    string lastActivityMenuNames;
     public string getLastActivity(string BranchId, string ListOfUser, int Count)
     {
         if (Count == 0)
         {
-            actual = "";
+            lastActivityMenuNames = "";
         }
         Count = 1;
         DataTable dt = GetDataTable(" tbl_trans_menu ", " mun_parentid,mnu_menuName ", " mnu_id= '" + EscapeQuotes(BranchId) + "'");
@@ -282,12 +283,12 @@ public partial class DBEngine
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 ListOfUser = ListOfUser + dt.Rows[i][0].ToString() + ",";
-                actual = actual + dt.Rows[i][1].ToString() + ",";
+                lastActivityMenuNames = lastActivityMenuNames + dt.Rows[i][1].ToString() + ",";
 
                 getLastActivity(dt.Rows[i][0].ToString(), ListOfUser, Count);
             }
         }
-        return actual;
+        return lastActivityMenuNames;
     }
 
     #endregion

@@ -167,7 +167,7 @@ using System.Data.SqlClient;
             else if (CompanyId != "All" && BranchId == "All")
             {
                 //Below Query If only company selected and branch seclected is All
-                strQuery = " select tbl_master_employee.emp_id  from tbl_trans_employeeCTC,tbl_master_employee where  tbl_master_employee.emp_contactId =tbl_trans_employeeCTC.emp_cntId  and tbl_trans_employeeCTC.emp_effectiveuntil is null AND (tbl_master_employee.emp_dateofLeaving IS NULL OR tbl_master_employee.emp_dateofLeaving = '1/1/1900' Or tbl_master_employee.emp_dateofLeaving = '01/01/1900' ) and tbl_trans_employeeCTC.emp_reportTo=@UserId ";
+                strQuery = " select tbl_master_employee.emp_id  from tbl_trans_employeeCTC,tbl_master_employee where  tbl_master_employee.emp_contactId =tbl_trans_employeeCTC.emp_cntId  and tbl_trans_employeeCTC.emp_effectiveuntil is null AND (tbl_master_employee.emp_dateofLeaving IS NULL OR tbl_master_employee.emp_dateofLeaving = '1/1/1900' Or tbl_master_employee.emp_dateofLeaving = '01/01/1900' ) and tbl_trans_employeeCTC.emp_reportTo=@UserId and tbl_trans_employeeCTC.emp_organization=@CompanyId";
             }
             SqlDataAdapter oSqladp = new SqlDataAdapter(strQuery, lcon);
             oSqladp.SelectCommand.Parameters.AddWithValue("@UserId", UserId ?? "");
