@@ -59,6 +59,7 @@ public class HierarchyTests
         Assert.Equal("102,101", new DBEngine(null).getAllEmployeeInHierarchy("201", "", "102", "All"));
         Assert.Equal(new[] { "101", "102", "106", "107" }, Page.Ids(new DBEngine(null).getAllEmployeeInHierarchy("201", "", "All", "101")));
         Assert.Equal("", new DBEngine(null).getAllEmployeeInHierarchy("201", "", "101", "102"));
+        Assert.Equal(new[] { "101", "102", "103", "106", "107" }, Page.Ids(new DBEngine(null).getAllEmployeeInHierarchy("201", "", "All", "All")));
         using (SqlConnection connection = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
         {
             connection.Open();
@@ -82,6 +83,7 @@ public class HierarchyTests
     {
         Assert.Equal("'COR0000102','COR0000103','COR0000101'", new DBEngine(null).GetAllCompanyInHierarchy("101"));
         Assert.Equal("'COR0000103','COR0000102'", new DBEngine(null).GetAllCompanyInHierarchy("102"));
+        Assert.Equal("", new DBEngine(null).GetAllCompanyInHierarchy("999"));
         Assert.Equal("102,103,", new DBEngine(null).getBranch("101", ""));
         Assert.Equal("", new DBEngine(null).getBranch("103", ""));
     }

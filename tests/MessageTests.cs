@@ -7,7 +7,7 @@ using Xunit;
 public class MessageTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);
-    private const string File201 = "..\\Messages\\201.xml";
+    private static readonly string File201 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Messages", "201.xml");
 
     public MessageTests()
     {
@@ -28,13 +28,14 @@ public class MessageTests
     public void MessageTableUpdateWritesTheMessageText()
     {
         oDBEngine.messageTableUpdate("203", "201", "Call", "10:00", "11:00", "High", "Bring O'Brien's file", "0", "message");
-        oDBEngine.messageTableUpdate("203", "201", "Visit", "12:00", "13:00", "Low", "Meet at noon", "77", "activity");
+        oDBEngine.messageTableUpdate("203", "201", "Visit", "12:00", "13:00", "Low", "Meet at 'Noon Cafe'", "77", "activity");
         string[,] rows = oDBEngine.GetFieldValue("tbl_master_message", "msg_createuser, msg_sourceid, msg_content", "msg_targetuser = 203 and msg_Id <> 504", 3, "msg_Id");
         Assert.Equal("201", rows[0, 0]);
         Assert.Equal("Hello Chitra Das ! Asha Roy Has allotted a New [ Call ] type of activity to you, to be started by 10:00 and finished by 11:00"
             + " with High priority.  Have a great day !! Note :- Bring O'Brien's file", rows[0, 2]);
         Assert.Equal(new[] { "0", "77" }, new[] { rows[1, 0], rows[1, 1] });
         Assert.Contains("[ Visit ]", rows[1, 2]);
+        Assert.EndsWith("Note :- Meet at 'Noon Cafe'", rows[1, 2]);
     }
 
     [Fact]

@@ -14,7 +14,7 @@ using System.Data.SqlClient;
             // Retreving User Id of Employee contactId.
             DataSet oDStemp = new DataSet();
             string emp_cntId = "";
-            oDStemp = PopulateData(" emp_id,emp_contactid ", " tbl_master_employee , tbl_master_user", "tbl_master_employee.emp_contactId = tbl_master_user.user_contactId and user_id = '" + UserId + "'");
+            oDStemp = PopulateData("Select emp_id,emp_contactid From tbl_master_employee , tbl_master_user Where tbl_master_employee.emp_contactId = tbl_master_user.user_contactId and user_id = @UserId", new SqlParameter("@UserId", UserId ?? ""));
             if (oDStemp.Tables["TableName"].Rows.Count > 0)
             {
                 temp=getUser(oDStemp.Tables["TableName"].Rows[0][0].ToString(), temp);
@@ -111,8 +111,12 @@ using System.Data.SqlClient;
             oSqladp.SelectCommand.Parameters.AddWithValue("@compID", compID ?? "");
             oSqladp.Fill(oDS);
             actual = "";
-            string Temp=getCompany(oDS.Rows[0]["cmp_internalid"].ToString(), oSqlConnection,"");
-            Temp = Temp + "'" + oDS.Rows[0]["cmp_internalid"].ToString() + "'";
+            string Temp = "";
+            if (oDS.Rows.Count != 0)
+            {
+                Temp=getCompany(oDS.Rows[0]["cmp_internalid"].ToString(), oSqlConnection,"");
+                Temp = Temp + "'" + oDS.Rows[0]["cmp_internalid"].ToString() + "'";
+            }
             actual = "";
             oDS.Dispose();
             oSqladp.Dispose();
@@ -168,6 +172,11 @@ using System.Data.SqlClient;
             {
                 //Below Query If only company selected and branch seclected is All
                 strQuery = " select tbl_master_employee.emp_id  from tbl_trans_employeeCTC,tbl_master_employee where  tbl_master_employee.emp_contactId =tbl_trans_employeeCTC.emp_cntId  and tbl_trans_employeeCTC.emp_effectiveuntil is null AND (tbl_master_employee.emp_dateofLeaving IS NULL OR tbl_master_employee.emp_dateofLeaving = '1/1/1900' Or tbl_master_employee.emp_dateofLeaving = '01/01/1900' ) and tbl_trans_employeeCTC.emp_reportTo=@UserId and tbl_trans_employeeCTC.emp_organization=@CompanyId";
+            }
+            else
+            {
+                //Below Query If both company and branch seclected are All
+                strQuery = " select tbl_master_employee.emp_id  from tbl_trans_employeeCTC,tbl_master_employee where  tbl_master_employee.emp_contactId =tbl_trans_employeeCTC.emp_cntId  and tbl_trans_employeeCTC.emp_effectiveuntil is null AND (tbl_master_employee.emp_dateofLeaving IS NULL OR tbl_master_employee.emp_dateofLeaving = '1/1/1900' Or tbl_master_employee.emp_dateofLeaving = '01/01/1900' ) and tbl_trans_employeeCTC.emp_reportTo=@UserId";
             }
             SqlDataAdapter oSqladp = new SqlDataAdapter(strQuery, lcon);
             oSqladp.SelectCommand.Parameters.AddWithValue("@UserId", UserId ?? "");
@@ -247,7 +256,7 @@ using System.Data.SqlClient;
         /// <returns></returns>
         public string getBranch(string BranchId, string ListOfUser)
         {
-            DataTable dt = GetDataTable(" tbl_master_branch ", " branch_id ", " branch_parentId= " + BranchId);
+            DataTable dt = PopulateData("Select branch_id From tbl_master_branch Where branch_parentId=@BranchId", new SqlParameter("@BranchId", BranchId ?? "")).Tables[0];
             if (dt.Rows.Count != 0)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -286,6 +295,18 @@ using System.Data.SqlClient;
 
             oSqlConnection.Close();
 
+            return oDS;
+        }
+
+        // the same for a whole query whose values are parameters (@name), so that no value is read as SQL
+        private DataSet PopulateData(string query, params SqlParameter[] parameters)
+        {
+            GetConnection();
+            SqlDataAdapter oSqladp = new SqlDataAdapter(query, oSqlConnection);
+            oSqladp.SelectCommand.Parameters.AddRange(parameters);
+            DataSet oDS = new DataSet();
+            oSqladp.Fill(oDS, "TableName");
+            oSqlConnection.Close();
             return oDS;
         }
         public string GetInternalId(string prefix, string table, string fields, string WhereCondition)
@@ -689,7 +710,7 @@ using System.Data.SqlClient;
 
             if (workMins != 0 && currentData != 0)
             {
-                minPerData = workMins / currentData;
+                minPerData = (double)workMins / currentData;
             }
             else
             {
@@ -954,14 +975,19 @@ using System.Data.SqlClient;
             string strValue = "";
             if (TypeOfAct_pass_message_or_activity == "message")
             {
-                strValue = createUser + ",'" + System.DateTime.Now + "'," + targetUser + ",'" + messageContent + "',0,0,'" + System.DateTime.Now + "'," + HttpContext.Current.Session["userid"];
+                strValue = createUser + ",@Now," + targetUser + ",@msg_content,0,0,@Now," + HttpContext.Current.Session["userid"];
             }
             if (TypeOfAct_pass_message_or_activity == "activity")
             {
-                strValue = "0,'" + System.DateTime.Now + "'," + targetUser + ",'" + messageContent + "',0," + sourceID + ",'" + System.DateTime.Now + "'," + HttpContext.Current.Session["userid"];
+                strValue = "0,@Now," + targetUser + ",@msg_content,0," + sourceID + ",@Now," + HttpContext.Current.Session["userid"];
 
             }
-            InsurtFieldValue(" tbl_master_message ", strCol, strValue);
+            GetConnection();
+            SqlCommand oCommand = new SqlCommand("INSERT INTO tbl_master_message (" + strCol + ") values (" + strValue + ")", oSqlConnection);
+            oCommand.Parameters.AddWithValue("@msg_content", messageContent);
+            oCommand.Parameters.AddWithValue("@Now", System.DateTime.Now);
+            oCommand.ExecuteNonQuery();
+            oSqlConnection.Close();
         }
 
 
@@ -992,7 +1018,9 @@ using System.Data.SqlClient;
 
 
                 //get messages records 
-                DataTable dt = GetDataTable(" tbl_master_message ", " * ", " msg_Id in (" + pID + ") ");
+                System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>> msgIds = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
+                pID = ToInParameters(pID, "@msg_Id", msgIds);
+                DataTable dt = PopulateData("Select * From tbl_master_message Where msg_Id in (" + pID + ")", msgIds.Select(id => new SqlParameter(id.Key, id.Value)).ToArray()).Tables[0];
 
                 if (dt.Rows.Count > 0)
                 {
@@ -1016,10 +1044,10 @@ using System.Data.SqlClient;
                         // for sigle messages.
                         try
                         {
-                            string strFile = "..\\Messages\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                            string strFile = HttpContext.Current.Server.MapPath("~/Messages/" + HttpContext.Current.Session["userid"].ToString() + ".xml");
                             if (System.IO.File.Exists(strFile))
                             {
-                                string filename = "..\\Messages\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                                string filename = HttpContext.Current.Server.MapPath("~/Messages/" + HttpContext.Current.Session["userid"].ToString() + ".xml");
                                 doc.Load(filename);
 
                                 #region "Is exists Date Node Process else Creat Many Nodes."
@@ -1059,9 +1087,9 @@ using System.Data.SqlClient;
                                     parentid.InnerText = "0";
                                 msgid.AppendChild(parentid);
 
-                                string xmlfile = "..\\Messages\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                                string xmlfile = HttpContext.Current.Server.MapPath("~/Messages/" + HttpContext.Current.Session["userid"].ToString() + ".xml");
                                 doc.Save(xmlfile.Trim());
-                                result = "Done";
+                                if (result != "Error") result = "Done";
                                 #endregion
                             }
                             else
@@ -1096,9 +1124,9 @@ using System.Data.SqlClient;
                                 else
                                     parentid.InnerText = "0";
                                 msgid.AppendChild(parentid);
-                                string xmlfile = "..\\Messages\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                                string xmlfile = HttpContext.Current.Server.MapPath("~/Messages/" + HttpContext.Current.Session["userid"].ToString() + ".xml");
                                 doc2.Save(xmlfile.Trim());
-                                result = "Done";
+                                if (result != "Error") result = "Done";
                             }
                         }
                         catch
@@ -1116,7 +1144,7 @@ using System.Data.SqlClient;
         private string GetparentIdList(string messageID, string ListId)
         {
             //get parent id.
-            DataTable msgTable = GetDataTable(" tbl_master_message ", " msg_parent_msg_Id ", " msg_Id=" + messageID);
+            DataTable msgTable = PopulateData("Select msg_parent_msg_Id From tbl_master_message Where msg_Id=@msg_Id", new SqlParameter("@msg_Id", messageID)).Tables[0];
             if (msgTable.Rows.Count > 0)
             {
                 //If message contain parent id.

@@ -10,7 +10,7 @@ public class GenericEmail
 	{
         oDBEngine = new DBEngine(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]);
         genericMethod = new GenericMethod();
-        genericMethod.IsDirectoryExist("..\\Documents\\TempXMLLocation\\", true);
+        genericMethod.IsDirectoryExist(System.Web.HttpContext.Current.Server.MapPath("~/Documents/TempXMLLocation/"), true);
     }
 
     private static string EscapeSql(string value)
@@ -22,7 +22,7 @@ public class GenericEmail
     {
         GenericXML oGenericXML = new GenericXML();
 
-        string PathLocation = "..\\Documents\\TempXMLLocation\\";
+        string PathLocation = System.Web.HttpContext.Current.Server.MapPath("~/Documents/TempXMLLocation/");
 
         string pathEmail = PathLocation + "xmlEmails_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
         string pathEmailRecipient = PathLocation + "xmlRecipient_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
@@ -91,7 +91,7 @@ public class GenericEmail
     {
         GenericXML oGenericXML = new GenericXML();
 
-        string PathLocation = "..\\Documents\\TempXMLLocation\\";
+        string PathLocation = System.Web.HttpContext.Current.Server.MapPath("~/Documents/TempXMLLocation/");
         string pathEmail = PathLocation + "xmlEmails_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
         string pathEmailRecipient = PathLocation + "xmlRecipient_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
         string pathEmailAttachment = PathLocation + "xmlAttachment_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
@@ -123,7 +123,7 @@ public class GenericEmail
 
             string[] columns2 = new string[11] { "RelKeyID", "EmailRecipients_MainID", "EmailRecipients_ContactLeadID", "EmailRecipients_ActivityID", "EmailRecipients_RecipientEmailID", "EmailRecipients_RecipientType", "EmailRecipients_SendDateTime", "EmailRecipients_Status", "EmailRecipients_SentDateTime", "EmailRecipients_AttemptNumber", "EmailRecipients_LastUpdateDateTime" };
             string[] inputTypes2 = new string[11] { "I", "I", "S", "S", "S", "S", "S", "S", "S", "I", "S" };
-            string[] values2 = new string[11] { relKeyID, "0", InternalID, RecipientEmailID, RecipientEmailID, "TO", "", "P", "", "0", "" };
+            string[] values2 = new string[11] { relKeyID, "0", InternalID, menuID, RecipientEmailID, "TO", "", "P", "", "0", "" };
             string tableName2 = "EmailRecipients";
 
             oGenericXML.Add_XML(pathEmailRecipient, columns2, inputTypes2, values2, tableName2);
@@ -147,7 +147,7 @@ public class GenericEmail
     {
         GenericXML oGenericXML = new GenericXML();
 
-        string PathLocation = "..\\Documents\\TempXMLLocation\\";
+        string PathLocation = System.Web.HttpContext.Current.Server.MapPath("~/Documents/TempXMLLocation/");
         string pathEmail = PathLocation + "xmlEmails_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
         string pathEmailRecipient = PathLocation + "xmlRecipient_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
         string pathEmailAttachment = PathLocation + "xmlAttachment_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
@@ -176,7 +176,7 @@ public class GenericEmail
 
             string[] columns2 = new string[11] { "RelKeyID", "EmailRecipients_MainID", "EmailRecipients_ContactLeadID", "EmailRecipients_ActivityID", "EmailRecipients_RecipientEmailID", "EmailRecipients_RecipientType", "EmailRecipients_SendDateTime", "EmailRecipients_Status", "EmailRecipients_SentDateTime", "EmailRecipients_AttemptNumber", "EmailRecipients_LastUpdateDateTime" };
             string[] inputTypes2 = new string[11] { "I", "I", "S", "S", "S", "S", "S", "S", "S", "I", "S" };
-            string[] values2 = new string[11] { relKeyID, "0", InternalID, RecipientEmailID, RecipientEmailID, "TO", "", "P", "", "0", "" };
+            string[] values2 = new string[11] { relKeyID, "0", InternalID, menuID, RecipientEmailID, "TO", "", "P", "", "0", "" };
             string tableName2 = "EmailRecipients";
 
             oGenericXML.Add_XML(pathEmailRecipient, columns2, inputTypes2, values2, tableName2);
@@ -198,7 +198,7 @@ public class GenericEmail
 
     public string SaveEmailXML()
     {
-        string PathLocation = "..\\Documents\\TempXMLLocation\\";
+        string PathLocation = System.Web.HttpContext.Current.Server.MapPath("~/Documents/TempXMLLocation/");
 
         string path = PathLocation + "xmlEmails_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";
         string pathEmailRecipient = PathLocation + "xmlRecipient_" + System.Web.HttpContext.Current.Session["LastCompany"] + "_" + System.Web.HttpContext.Current.Session["usersegid"] + "_" + System.Web.HttpContext.Current.Session["userid"] + ".xml";

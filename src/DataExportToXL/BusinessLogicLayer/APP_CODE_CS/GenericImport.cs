@@ -36,7 +36,7 @@ public class GenericImport
                    
                     if (XLExtention == "XLSX")
                     {
-                        ConnectionString = string.Format("Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 8.0;IMEX=1'", FileName);
+                        ConnectionString = string.Format("Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties='Excel 12.0 Xml;IMEX=1'", FileName);
                     }
                     else
                     {
