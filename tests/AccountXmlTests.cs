@@ -8,6 +8,7 @@ public class AccountXmlTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);
     private readonly string today = "D" + DateTime.Now.ToString("MM.dd.yyyy");
+    private static readonly string Documents = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Documents");
 
     public AccountXmlTests()
     {
@@ -17,8 +18,8 @@ public class AccountXmlTests
             " (601, 'Asset', 'SYSTM00001', 'Cash in hand', 1.50, 'Dr'), (602, 'Liability', 'SYSTM00002', 'Clients', null, 'Cr'), (603, 'Asset', 'BANK00001', 'Bank', null, 'Dr');" +
             "insert into Master_SubAccount (SubAccount_MainAcReferenceID, SubAccount_Code, SubAccount_Name, CreateUser) values" +
             " (602, 'CL001', 'First client', 201), (603, 'BK001', 'Bank sub-account', 201)");
-        File.Delete("..\\Documents\\201.xml");
-        File.Delete("..\\Documents\\ Sub 201.xml");
+        File.Delete(Path.Combine(Documents, "201.xml"));
+        File.Delete(Path.Combine(Documents, " Sub 201.xml"));
     }
 
     [Fact]
@@ -26,7 +27,7 @@ public class AccountXmlTests
     {
         Assert.Equal("Done", oDBEngine.transfertDataToXmlforMainAcc());
         XmlDocument file = new XmlDocument();
-        file.Load("..\\Documents\\201.xml");
+        file.Load(Path.Combine(Documents, "201.xml"));
         XmlNodeList days = file.SelectNodes("/Message/" + today);
         Assert.Equal(2, days.Count);
         Assert.Equal("Cash in hand", days[0]["MainAccount_Name"].InnerText);
@@ -34,7 +35,7 @@ public class AccountXmlTests
         Assert.Equal("201", days[1]["CreateUser"].InnerText);
 
         Assert.Equal("Done", oDBEngine.transfertDataToXmlforMainAcc());
-        file.Load("..\\Documents\\201.xml");
+        file.Load(Path.Combine(Documents, "201.xml"));
         Assert.Equal(4, file.SelectNodes("/Message/" + today).Count);
     }
 
@@ -44,7 +45,7 @@ public class AccountXmlTests
         Assert.Equal("Done", oDBEngine.transfertDataToXmlforSubAcc());
         Assert.Equal("Done", oDBEngine.transfertDataToXmlforSubAcc());
         XmlDocument file = new XmlDocument();
-        file.Load("..\\Documents\\ Sub 201.xml");
+        file.Load(Path.Combine(Documents, " Sub 201.xml"));
         XmlNodeList days = file.SelectNodes("/Message/" + today);
         Assert.Equal(2, days.Count);
         Assert.Equal("CL001", days[1]["SubAccount_Code"].InnerText);

@@ -7,7 +7,7 @@ using Xunit;
 public class EmailBatchTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);
-    private const string Folder = "..\\Documents\\TempXMLLocation\\";
+    private static readonly string Folder = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Documents", "TempXMLLocation") + Path.DirectorySeparatorChar;
 
     public EmailBatchTests()
     {

@@ -1,5 +1,8 @@
+using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Web.SessionState;
 using Xunit;
 
@@ -32,7 +35,17 @@ public class EmailQueueTests
     [Fact]
     public void SendReportStQueuesTheReportForTheContactsOfficialAddress()
     {
-        Assert.True(oDBEngine.SendReportSt("Your bill", "EMT0000102", "10/12/2026", "Bill"));
+        // a server whose dates read day first
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+        try
+        {
+            Assert.True(oDBEngine.SendReportSt("Your bill", "EMT0000102", "10/12/2026", "Bill"));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
         DataRow email = oDBEngine.GetDataTable("Trans_Emails", "*", null).Rows[0];
         Assert.Equal("asha@erp.test", email["Emails_SenderEmailID"]);
         Assert.Equal(303, email["Emails_CreateApplication"]);
@@ -42,6 +55,7 @@ public class EmailQueueTests
         Assert.Contains("Segment: NSE-CM</td></tr><tr><td>Your bill</td>", (string)email["Emails_Content"]);
         DataRow recipient = oDBEngine.GetDataTable("Trans_EmailRecipients", "*", null).Rows[0];
         Assert.Equal(new object[] { "TO", "P" }, new[] { recipient["EmailRecipients_RecipientType"], recipient["EmailRecipients_Status"] });
+        Assert.Equal(DateTime.Today, ((DateTime)recipient["EmailRecipients_SendDateTime"]).Date);
         Assert.Equal(new[] { "Bill NSE-CM: bikash@erp.test EMT0000102" }, Queued());
 
         Assert.False(oDBEngine.SendReportSt("Your bill", "EMT9999999", "10/12/2026", "Bill"));

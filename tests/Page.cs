@@ -18,12 +18,9 @@ public static class Page
         AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
         AppDomain.CurrentDomain.SetData(".appVPath", "/");
         AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
-        // the code writes its files under Windows-style relative paths (test.runsettings has Mono map them):
-        // the tests run in a folder of their own, beside the Messages and Documents folders of a site
-        string site = Path.Combine(Path.GetTempPath(), "dbengine-tests");
-        Directory.CreateDirectory(Path.Combine(site, "Messages"));
-        Directory.CreateDirectory(Path.Combine(site, "Documents"));
-        Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(site, "bin")).FullName);
+        // the site's Messages and Documents folders, which the code writes its files into
+        Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Messages"));
+        Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Documents"));
     }
 
     public static HttpSessionState Request(string page = "/ERP/management/frmX.aspx")

@@ -67,8 +67,7 @@ public class ReferenceListTests
         Assert.Equal(new[] { "Large cap", "Nifty" }, Column(oDBEngine.GetProductSubType_UnderLyingAssets(2), 1));
         Assert.Equal(new[] { "Bullion" }, Column(oDBEngine.GetProductSubType_UnderLyingAssets(14), 1));
         Assert.Equal(new[] { "Gold futures", "Index futures", "USD futures" }, Column(oDBEngine.GetProductSubType_DerivativeOnAssets(10), 1));
-        Assert.Equal(new[] { "Gold Dec" }, Column(oDBEngine.GetUnderLyingAssets(7), 0).Select(name => name.Substring(0, 8)).ToArray());
-        Assert.Equal("Gold Dec [Commodity Futures]", oDBEngine.GetUnderLyingAssets(7).Rows[0]["dd"]);
+        Assert.Equal(new[] { "Gold [Commodity]" }, Column(oDBEngine.GetUnderLyingAssets(7), 0));
     }
 
     [Fact]
@@ -79,7 +78,7 @@ public class ReferenceListTests
         Assert.Equal(new[] { "4", "6" }, Column(oDBEngine.GetProductType_DerivativeOnAssets(), 0));
         Assert.Equal(new[] { "Large cap", "Nifty" }, Column(oDBEngine.GetProductSubType_UnderLyingAssets(), 1));
         Assert.Equal(new[] { "Index futures", "Stock futures" }, Column(oDBEngine.GetProductSubType_DerivativeOnAssets(), 1));
-        Assert.Equal(new[] { "Infosys Dec [Equity Futures]" }, Column(oDBEngine.GetUnderLyingAssets(), 0));
+        Assert.Equal(new[] { "Infosys [Equity]", "Nifty 50 [Index]" }, Column(oDBEngine.GetUnderLyingAssets(), 0));
         Assert.Equal(new[] { "INFY CE 31 Dec 26 1500.50", "INFY FUT 31 Dec 26" }, Column(oDBEngine.GetDerivativeOnAssets(3), 0));
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -26,6 +27,8 @@ public partial class DBEngine
         DateTime oFinYearStart = Convert.ToDateTime(FinYearStart);
         int StartDay = oFinYearStart.Day;
         int StartMonth = Convert.ToDateTime(FinYearStart).Month;
+        List<KeyValuePair<string, string>> inValues = new List<KeyValuePair<string, string>>();
+        ExchangeSegmentID = ToInParameters(ExchangeSegmentID, "@ExchangeSegmentID", inValues);
 
         if (SubAccountID == null)
         {
@@ -181,6 +184,8 @@ public partial class DBEngine
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@SubAccountID", (object)SubAccountID ?? string.Empty);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@TDate", TDate);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@FDate", FDate);
+        foreach (KeyValuePair<string, string> inValue in inValues)
+            SqlOpenDA.SelectCommand.Parameters.AddWithValue(inValue.Key, inValue.Value);
         DataTable OpenDT = new DataTable();
         SqlOpenDA.Fill(OpenDT);
         oSqlConnection.Close();
@@ -194,6 +199,9 @@ public partial class DBEngine
         DateTime FinYearStart = Convert.ToDateTime(HttpContext.Current.Session["FinYearStart"].ToString());
         string TcurrencyId = HttpContext.Current.Session["ActiveCurrency"].ToString().Split('~')[0];
         SubAccountID = SubAccountID != null ? SubAccountID.Trim() == "" ? null : SubAccountID : SubAccountID;
+        List<KeyValuePair<string, string>> inValues = new List<KeyValuePair<string, string>>();
+        ExchangeSegmentID = ToInParameters(ExchangeSegmentID, "@ExchangeSegmentID", inValues);
+        MainAcID = ToInParameters(MainAcID, "@MainAcID", inValues);
         string SSQL;
         if (SubAccountID == null && MainAcID != null)
         {
@@ -229,6 +237,8 @@ public partial class DBEngine
         }
         else
         {
+            // no main account: the sub-account's rows under any main account
+            MainAcID = MainAcID ?? "AccountsLedger_MainAccountID";
             if (FinYearStart == FDate)
             {
                 SSQL = @"select isnull((select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from 
@@ -272,6 +282,8 @@ public partial class DBEngine
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@TradeCurrency", TcurrencyId);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@TDate", TDate);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@FDate", FDate);
+        foreach (KeyValuePair<string, string> inValue in inValues)
+            SqlOpenDA.SelectCommand.Parameters.AddWithValue(inValue.Key, inValue.Value);
         DataTable OpenDT = new DataTable();
         SqlOpenDA.Fill(OpenDT);
         oSqlConnection.Close();

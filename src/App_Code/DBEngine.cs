@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -27,29 +28,40 @@ public partial class DBEngine
                     msgidLst = splitMsgid[i];
                 }
 
+                List<KeyValuePair<string, string>> msgIds = new List<KeyValuePair<string, string>>();
+                msgidLst = ToInParameters(msgidLst, "@msg_Id", msgIds);
                 string mainqry = "INSERT INTO tbl_master_message_backup (msg_Id,msg_createuser,msg_createdate,msg_targetuser,msg_content,msg_messageread,msg_sourceid," +
                     "msg_updateddate,msg_parent_msg_Id,CreateDate,CreateUser,LastModifyDate,LastModifyUser) " +
                     "select msg_Id,msg_createuser,msg_createdate,msg_targetuser,msg_content,msg_messageread,msg_sourceid,msg_updateddate,msg_parent_msg_Id," +
                     "CreateDate,CreateUser,LastModifyDate,LastModifyUser from tbl_master_message where msg_id in (" + msgidLst + ")";
                 GetConnection();
-                SqlCommand pcmd = new SqlCommand(mainqry, oSqlConnection);
-                int k = pcmd.ExecuteNonQuery();
-                if (k > 0)
+                try
                 {
-                    k = DeleteValue(" tbl_master_message ", " msg_id in (" + msgidLst + ")");
+                    SqlCommand pcmd = new SqlCommand(mainqry, oSqlConnection);
+                    foreach (KeyValuePair<string, string> msgId in msgIds)
+                        pcmd.Parameters.AddWithValue(msgId.Key, msgId.Value);
+                    int k = pcmd.ExecuteNonQuery();
                     if (k > 0)
                     {
-                        retValue = "Done";
+                        pcmd.CommandText = "Delete from tbl_master_message Where msg_id in (" + msgidLst + ")";
+                        k = pcmd.ExecuteNonQuery();
+                        if (k > 0)
+                        {
+                            retValue = "Done";
+                        }
                     }
                 }
-                oSqlConnection.Close();
+                finally
+                {
+                    oSqlConnection.Close();
+                }
             }
             return retValue;
         }
 
     public string getChildUser_for_AllEmployee(string UserId, string temp)
     {
-        DataTable dt = GetDataTable("tbl_master_employee INNER JOIN tbl_master_user ON tbl_master_employee.emp_contactId = tbl_master_user.user_contactId", "emp_id,emp_contactid", " user_id='" + UserId + "'");
+        DataTable dt = PopulateData("Select emp_id,emp_contactid from tbl_master_employee INNER JOIN tbl_master_user ON tbl_master_employee.emp_contactId = tbl_master_user.user_contactId WHERE user_id=@UserId", new SqlParameter("@UserId", UserId ?? "")).Tables[0];
         if (dt != null && dt.Rows.Count != 0)
         {
             temp = getUser(dt.Rows[0][0].ToString(), temp);
@@ -139,7 +151,7 @@ public partial class DBEngine
         getAccessPages();
         DataTable dt = (DataTable)HttpContext.Current.Session["DataTable_MenuAccess"];
 
-        string cond = " url like '%" + PageNameWithDefaultQueryString + "%'";
+        string cond = " url like '%" + PageNameWithDefaultQueryString.Replace("'", "''").Replace("*", "[*]").Replace("%", "[%]") + "%'";
 
         DataRow[] foundRows;
         foundRows = dt.Select(cond);
@@ -194,10 +206,10 @@ public partial class DBEngine
                 today_date = 'D' + today_date.Replace('/', '.');
                 try
                 {
-                    if (System.IO.File.Exists("..\\Documents\\" + HttpContext.Current.Session["userid"].ToString() + ".xml"))
+                    if (System.IO.File.Exists(HttpContext.Current.Server.MapPath("~/Documents/" + HttpContext.Current.Session["userid"].ToString() + ".xml")))
                     {
 
-                        string filePathForFirstTime = "..\\Documents\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                        string filePathForFirstTime = HttpContext.Current.Server.MapPath("~/Documents/" + HttpContext.Current.Session["userid"].ToString() + ".xml");
                         myDocumentFirstTime.Load(filePathForFirstTime);
 
                         XmlElement messageNodeFirstTime = (XmlElement)myDocumentFirstTime.SelectSingleNode("Message");
@@ -285,11 +297,11 @@ public partial class DBEngine
 
 
 
-                        string pathCollectCatalog = "..\\Documents\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                        string pathCollectCatalog = HttpContext.Current.Server.MapPath("~/Documents/" + HttpContext.Current.Session["userid"].ToString() + ".xml");
 
                         myDocumentFirstTime.Save(pathCollectCatalog.Trim());
 
-                        retValue = "Done";
+                        if (retValue != "Error") retValue = "Done";
 
 
                     }
@@ -378,11 +390,11 @@ public partial class DBEngine
                         CreateUsertime.InnerText = HttpContext.Current.Session["userid"].ToString();
                         firsttime.AppendChild(CreateUsertime);
 
-                        string pathToCollectCatalog = "..\\Documents\\" + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                        string pathToCollectCatalog = HttpContext.Current.Server.MapPath("~/Documents/" + HttpContext.Current.Session["userid"].ToString() + ".xml");
 
                         XmlDoc.Save(pathToCollectCatalog.Trim());
 
-                        retValue = "Done";
+                        if (retValue != "Error") retValue = "Done";
 
                     }
                 }
@@ -415,10 +427,10 @@ public partial class DBEngine
                 today_date = 'D' + today_date.Replace('/', '.');
                 try
                 {
-                    if (System.IO.File.Exists("..\\Documents\\ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml"))
+                    if (System.IO.File.Exists(HttpContext.Current.Server.MapPath("~/Documents/ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml")))
                     {
 
-                        string filePathForFirstTime = "..\\Documents\\ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                        string filePathForFirstTime = HttpContext.Current.Server.MapPath("~/Documents/ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml");
                         myDocumentFirstTime.Load(filePathForFirstTime);
 
                         XmlElement messageNodeFirstTime = (XmlElement)myDocumentFirstTime.SelectSingleNode("Message");
@@ -478,11 +490,11 @@ public partial class DBEngine
 
 
 
-                        string pathCollectCatalog = "..\\Documents\\ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                        string pathCollectCatalog = HttpContext.Current.Server.MapPath("~/Documents/ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml");
 
                         myDocumentFirstTime.Save(pathCollectCatalog.Trim());
 
-                        retValue = "Done";
+                        if (retValue != "Error") retValue = "Done";
 
 
                     }
@@ -543,11 +555,11 @@ public partial class DBEngine
                         CreateDatetime.InnerText = dt1.Rows[jk]["CreateUser"].ToString().Trim();
                         firsttime.AppendChild(CreateDatetime);
 
-                        string pathToCollectCatalog = "..\\Documents\\ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml";
+                        string pathToCollectCatalog = HttpContext.Current.Server.MapPath("~/Documents/ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml");
 
                         XmlDoc.Save(pathToCollectCatalog.Trim());
 
-                        retValue = "Done";
+                        if (retValue != "Error") retValue = "Done";
 
                     }
                 }
@@ -594,6 +606,8 @@ public partial class DBEngine
         string dates = HttpContext.Current.Session["FinYearStart"].ToString();
         int finday = Convert.ToDateTime(dates).Day;
         int fnmonth = Convert.ToDateTime(dates).Month;
+        List<KeyValuePair<string, string>> inValues = new List<KeyValuePair<string, string>>();
+        ExchangeSegmentID = ToInParameters(ExchangeSegmentID, "@ExchangeSegmentID", inValues);
 
         if (SubAccountID == null)
         {
@@ -625,6 +639,8 @@ public partial class DBEngine
         sda_pos.SelectCommand.Parameters.AddWithValue("@Date", Date);
         sda_pos.SelectCommand.Parameters.AddWithValue("@FinYear", LastFinYear);
         sda_pos.SelectCommand.Parameters.AddWithValue("@CompanyID", CompanyID ?? "");
+        foreach (KeyValuePair<string, string> inValue in inValues)
+            sda_pos.SelectCommand.Parameters.AddWithValue(inValue.Key, inValue.Value);
         DataTable dt_pos = new DataTable();
         sda_pos.Fill(dt_pos);
         oSqlConnection.Close();

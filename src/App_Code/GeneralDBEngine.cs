@@ -22,7 +22,7 @@ public partial class DBEngine
         string URL = HttpContext.Current.Request.Url.ToString();
         string[] sp = URL.ToString().Split('/');
         System.Data.DataTable dtModuleID;
-        dtModuleID = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(sp[5]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        dtModuleID = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(sp[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string strModuleID = "";
         if (dtModuleID.Rows.Count != 0)
             strModuleID = dtModuleID.Rows[0]["mnu_id"].ToString();
@@ -76,7 +76,7 @@ public partial class DBEngine
 
                         string strid = pAttachmentId.Value.ToString();
 
-                        String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(ReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                        String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(ReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
                     }
                 }
@@ -153,7 +153,7 @@ public partial class DBEngine
 
                         string strid = pAttachmentId.Value.ToString();
 
-                        String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(contactid) + "','" + EscapeSqlLiteral(ReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                        String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(contactid) + "','" + EscapeSqlLiteral(ReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         objengine.InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
                     }
                 }
@@ -226,7 +226,7 @@ public partial class DBEngine
 
                         string strid = pAttachmentId.Value.ToString();
 
-                        String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                        String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         objengine.InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
                     }
                 }
@@ -246,7 +246,7 @@ public partial class DBEngine
         string URL = HttpContext.Current.Request.Url.ToString();
         string[] sp = URL.ToString().Split('/');
         System.Data.DataTable dtModuleID;
-        dtModuleID = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(sp[5]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        dtModuleID = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(sp[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string strModuleID = "";
         if (dtModuleID.Rows.Count != 0)
             strModuleID = dtModuleID.Rows[0]["mnu_id"].ToString();
@@ -297,7 +297,7 @@ public partial class DBEngine
 
                         string strid = pAttachmentId.Value.ToString();
 
-                        String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                        String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
                     }
                 }
@@ -348,7 +348,7 @@ public partial class DBEngine
 
                             string strid = pAttachmentId.Value.ToString();
 
-                            String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(ccReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                            String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(ccReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                             InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
                         }
                     }

@@ -20,7 +20,7 @@ public partial class DBEngine
         string HasAttachment = "N";
         string Url = System.Web.HttpContext.Current.Request.Url.ToString();
         string[] Url1 = Url.ToString().Split('/');
-        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
+        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
         string app;
         if (dt_app.Rows.Count != 0)
         {
@@ -77,7 +77,7 @@ public partial class DBEngine
                     sqlCommand.ExecuteNonQuery();
 
                     string result = returnParameter.Value.ToString();
-                    string emailParameters = "'" + result + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                    string emailParameters = "'" + result + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", emailParameters);
 
                 }
@@ -126,7 +126,7 @@ public partial class DBEngine
                         sqlCommand.ExecuteNonQuery();
 
                         string result = returnParameter.Value.ToString();
-                        string emailParameters = "'" + result + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(ccMail) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                        string emailParameters = "'" + result + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(ccMail) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", emailParameters);
 
                     }
@@ -154,7 +154,7 @@ public partial class DBEngine
         string HasAttachment = "N";
         string Url = System.Web.HttpContext.Current.Request.Url.ToString();
         string[] Url1 = Url.ToString().Split('/');
-        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
+        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
         string app;
         if (dt_app.Rows.Count != 0)
         {
@@ -208,7 +208,7 @@ public partial class DBEngine
                     sqlCommand.ExecuteNonQuery();
 
                     string result = returnParameter.Value.ToString();
-                    string emailParameters = "'" + result + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                    string emailParameters = "'" + result + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", emailParameters);
 
                 }
@@ -258,7 +258,7 @@ public partial class DBEngine
                         sqlCommand.ExecuteNonQuery();
 
                         string result = returnParameter.Value.ToString();
-                        string emailParameters = "'" + result + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(ccMail) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                        string emailParameters = "'" + result + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(ccMail) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", emailParameters);
 
                     }
@@ -282,7 +282,7 @@ public partial class DBEngine
         string HasAttachment = "N";
         string Url = System.Web.HttpContext.Current.Request.Url.ToString();
         string[] Url1 = Url.ToString().Split('/');
-        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
+        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
         string app;
         if (dt_app.Rows.Count != 0)
         {
@@ -338,7 +338,7 @@ public partial class DBEngine
                     sqlCommand.ExecuteNonQuery();
 
                     string result = returnParameter.Value.ToString();
-                    string emailParameters = "'" + result + "','" + EscapeSqlLiteral(contactid) + "','" + EscapeSqlLiteral(useremail) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                    string emailParameters = "'" + result + "','" + EscapeSqlLiteral(contactid) + "','" + EscapeSqlLiteral(useremail) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", emailParameters);
 
                 }
@@ -361,7 +361,7 @@ public partial class DBEngine
         string HasAttachment = "N";
         string Url = System.Web.HttpContext.Current.Request.Url.ToString();
         string[] Url1 = Url.ToString().Split('/');
-        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
+        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
         string app;
         if (dt_app.Rows.Count != 0)
         {
@@ -418,7 +418,7 @@ public partial class DBEngine
 
                     string result = returnParameter.Value.ToString();
 
-                    string emailParameters = "'" + result + "','" + EscapeSqlLiteral(useremail) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                    string emailParameters = "'" + result + "','" + EscapeSqlLiteral(useremail) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", emailParameters);
 
                 }

@@ -86,17 +86,17 @@ public partial class DBEngine
         if (cmbExchangeSegment == 1)
             applicableTypeStr = "1";
         if (cmbExchangeSegment == 2 || cmbExchangeSegment == 5)
-            applicableTypeStr = "4,6";
+            applicableTypeStr = "1,5";
         if (cmbExchangeSegment == 3 || cmbExchangeSegment == 6 || cmbExchangeSegment == 8 || cmbExchangeSegment == 13)
-            applicableTypeStr = "11";
+            applicableTypeStr = "10";
         if (cmbExchangeSegment == 14)
-            applicableTypeStr = "11";
+            applicableTypeStr = "10";
         if (cmbExchangeSegment == 7 || cmbExchangeSegment == 9 || cmbExchangeSegment == 10 || cmbExchangeSegment == 11 || cmbExchangeSegment == 12 || cmbExchangeSegment == 17 || cmbExchangeSegment == 18 || cmbExchangeSegment == 21 || cmbExchangeSegment == 22 || cmbExchangeSegment == 23 || cmbExchangeSegment == 24 || cmbExchangeSegment == 25 || cmbExchangeSegment == 26 || cmbExchangeSegment == 27 || cmbExchangeSegment == 29 || cmbExchangeSegment == 30 || cmbExchangeSegment == 31 || cmbExchangeSegment == 32 || cmbExchangeSegment == 33 || cmbExchangeSegment == 34 || cmbExchangeSegment == 35 || cmbExchangeSegment == 36 || cmbExchangeSegment == 37 || cmbExchangeSegment == 38 || cmbExchangeSegment == 39 || cmbExchangeSegment == 40 || cmbExchangeSegment == 41 || cmbExchangeSegment == 42 || cmbExchangeSegment == 43 || cmbExchangeSegment == 44 || cmbExchangeSegment == 45 || cmbExchangeSegment == 46 || cmbExchangeSegment == 47 || cmbExchangeSegment == 48 || cmbExchangeSegment == 49 || cmbExchangeSegment == 50 || cmbExchangeSegment == 51 || cmbExchangeSegment == 52 || cmbExchangeSegment == 53 || cmbExchangeSegment == 54 || cmbExchangeSegment == 55 || cmbExchangeSegment == 56 || cmbExchangeSegment == 57 || cmbExchangeSegment == 58)
         {
             if (cmbExchangeSegment == 10 || cmbExchangeSegment == 18 || cmbExchangeSegment == 21 || cmbExchangeSegment == 22 || cmbExchangeSegment == 23 || cmbExchangeSegment == 25 || cmbExchangeSegment == 26 || cmbExchangeSegment == 27 || cmbExchangeSegment == 29 || cmbExchangeSegment == 30 || cmbExchangeSegment == 31 || cmbExchangeSegment == 32 || cmbExchangeSegment == 33 || cmbExchangeSegment == 34 || cmbExchangeSegment == 35 || cmbExchangeSegment == 36 || cmbExchangeSegment == 37 || cmbExchangeSegment == 38 || cmbExchangeSegment == 39 || cmbExchangeSegment == 40 || cmbExchangeSegment == 41 || cmbExchangeSegment == 42 || cmbExchangeSegment == 43 || cmbExchangeSegment == 44 || cmbExchangeSegment == 45 || cmbExchangeSegment == 46 || cmbExchangeSegment == 47 || cmbExchangeSegment == 48 || cmbExchangeSegment == 49 || cmbExchangeSegment == 52 || cmbExchangeSegment == 53 || cmbExchangeSegment == 54 || cmbExchangeSegment == 55 || cmbExchangeSegment == 56 || cmbExchangeSegment == 57 || cmbExchangeSegment == 58)
-                applicableTypeStr = "6,9,11";
+                applicableTypeStr = "5,8,10";
             else
-                applicableTypeStr = "11";
+                applicableTypeStr = "10";
         }
         return GetDataTable("Master_Products", "Ltrim(Rtrim(Products_Name)) +' ['+ \r\n            (Select Ltrim(Rtrim(ProductType_Name)) from Master_ProductTypes Where ProductType_ID=Products_ProductTypeID)+']' as dd,Products_ID", " ProductSubType_ApplicableType in (" + applicableTypeStr + ")");
 
@@ -112,7 +112,7 @@ public partial class DBEngine
         string Url = HttpContext.Current.Request.Url.ToString();
 
         string[] mName = Url.ToString().Split('/');
-        DataTable dtM = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlText(mName[5]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        DataTable dtM = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlText(mName[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string inventorycreateApplicationId = "";
         if (dtM.Rows.Count != 0)
         {
@@ -200,7 +200,7 @@ public partial class DBEngine
 
                     cmd.ExecuteNonQuery();
                     string Emails_IDNew = OutputNewID.Value.ToString();
-                    string CollVal = "'" + Emails_IDNew + "','" + EscapeSqlText(contactid) + "','" + EscapeSqlText(ToEmail) + "','TO','" + DateTime.Now.ToString() + "','P'";
+                    string CollVal = "'" + Emails_IDNew + "','" + EscapeSqlText(contactid) + "','" + EscapeSqlText(ToEmail) + "','TO','" + DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", CollVal);
                 }
 
@@ -267,7 +267,7 @@ public partial class DBEngine
 
                     cmd.ExecuteNonQuery();
                     string Emails_IDNew = OutputNewID.Value.ToString();
-                    string CollVal = "'" + Emails_IDNew + "','" + EscapeSqlText(contactid) + "','" + EscapeSqlText(ccEmail) + "','TO','" + DateTime.Now.ToString() + "','P'";
+                    string CollVal = "'" + Emails_IDNew + "','" + EscapeSqlText(contactid) + "','" + EscapeSqlText(ccEmail) + "','TO','" + DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", CollVal);
                 }
 
@@ -290,17 +290,17 @@ public partial class DBEngine
         if (cmbExchangeSegment == 1)
             applicableTypeStr = "1";
         if (cmbExchangeSegment == 2 || cmbExchangeSegment == 5)
-            applicableTypeStr = "4,6";
+            applicableTypeStr = "1,5";
         if (cmbExchangeSegment == 3 || cmbExchangeSegment == 6 || cmbExchangeSegment == 8 || cmbExchangeSegment == 13)
-            applicableTypeStr = "11";
+            applicableTypeStr = "10";
         if (cmbExchangeSegment == 14)
-            applicableTypeStr = "11";
+            applicableTypeStr = "10";
         if (cmbExchangeSegment == 7 || cmbExchangeSegment == 9 || cmbExchangeSegment == 10 || cmbExchangeSegment == 11 || cmbExchangeSegment == 12 || cmbExchangeSegment == 17 || cmbExchangeSegment == 18 || cmbExchangeSegment == 21 || cmbExchangeSegment == 22 || cmbExchangeSegment == 23 || cmbExchangeSegment == 24 || cmbExchangeSegment == 25 || cmbExchangeSegment == 26 || cmbExchangeSegment == 27 || cmbExchangeSegment == 29 || cmbExchangeSegment == 30 || cmbExchangeSegment == 31 || cmbExchangeSegment == 32 || cmbExchangeSegment == 33 || cmbExchangeSegment == 34 || cmbExchangeSegment == 35 || cmbExchangeSegment == 36 || cmbExchangeSegment == 37 || cmbExchangeSegment == 38 || cmbExchangeSegment == 39 || cmbExchangeSegment == 40 || cmbExchangeSegment == 41 || cmbExchangeSegment == 42 || cmbExchangeSegment == 43 || cmbExchangeSegment == 44 || cmbExchangeSegment == 45 || cmbExchangeSegment == 46 || cmbExchangeSegment == 47 || cmbExchangeSegment == 48 || cmbExchangeSegment == 49 || cmbExchangeSegment == 50 || cmbExchangeSegment == 51 || cmbExchangeSegment == 52 || cmbExchangeSegment == 53 || cmbExchangeSegment == 54 || cmbExchangeSegment == 55 || cmbExchangeSegment == 56 || cmbExchangeSegment == 57 || cmbExchangeSegment == 58)
         {
             if (cmbExchangeSegment == 10 || cmbExchangeSegment == 18 || cmbExchangeSegment == 21 || cmbExchangeSegment == 22 || cmbExchangeSegment == 23 || cmbExchangeSegment == 25 || cmbExchangeSegment == 26 || cmbExchangeSegment == 27 || cmbExchangeSegment == 29 || cmbExchangeSegment == 30 || cmbExchangeSegment == 31 || cmbExchangeSegment == 32 || cmbExchangeSegment == 33 || cmbExchangeSegment == 34 || cmbExchangeSegment == 35 || cmbExchangeSegment == 36 || cmbExchangeSegment == 37 || cmbExchangeSegment == 38 || cmbExchangeSegment == 39 || cmbExchangeSegment == 40 || cmbExchangeSegment == 41 || cmbExchangeSegment == 42 || cmbExchangeSegment == 43 || cmbExchangeSegment == 44 || cmbExchangeSegment == 45 || cmbExchangeSegment == 46 || cmbExchangeSegment == 47 || cmbExchangeSegment == 48 || cmbExchangeSegment == 49 || cmbExchangeSegment == 52 || cmbExchangeSegment == 53 || cmbExchangeSegment == 54 || cmbExchangeSegment == 55 || cmbExchangeSegment == 56 || cmbExchangeSegment == 57 || cmbExchangeSegment == 58)
-                applicableTypeStr = "6,9,11";
+                applicableTypeStr = "5,8,10";
             else
-                applicableTypeStr = "11";
+                applicableTypeStr = "10";
         }
         return GetDataTable("Master_Products", "Ltrim(Rtrim(Products_Name)) +' ['+ \r\n            (Select Ltrim(Rtrim(ProductType_Name)) from Master_ProductTypes Where ProductType_ID=Products_ProductTypeID)+']' as dd,Products_ID", " ProductSubType_ApplicableType in (" + applicableTypeStr + ")");
 
