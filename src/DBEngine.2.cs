@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Linq;
@@ -25,6 +26,9 @@ public partial class DBEngine
         DateTime finYearStart = Convert.ToDateTime(HttpContext.Current.Session["FinYearStart"].ToString());
 
         SubAccountID = (SubAccountID != null) ? ((SubAccountID.Trim() == string.Empty) ? null : SubAccountID) : SubAccountID;
+        List<KeyValuePair<string, string>> inValues = new List<KeyValuePair<string, string>>();
+        ExchangeSegmentID = ToInParameters(ExchangeSegmentID, "@ExchangeSegmentID", inValues);
+        MainAcID = ToInParameters(MainAcID, "@MainAcID", inValues);
 
         string cSelectCommand;
         if (SubAccountID == null && MainAcID != null)
@@ -52,6 +56,8 @@ public partial class DBEngine
         }
         else
         {
+            // no main account: the sub-account's rows under any main account
+            MainAcID = MainAcID ?? "AccountsLedger_MainAccountID";
             if (finYearStart == FDate)
             {
                 cSelectCommand = "Select (Select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) " +
@@ -62,7 +68,7 @@ public partial class DBEngine
                 "(Select sum(accountsledger_amountCr-accountsledger_amountDr) from Trans_AccountsLedger where " +
                 "AccountsLedger_MainAccountID in (" + MainAcID + ") and AccountsLedger_SubAccountID=@SubAccountID and " +
                 "AccountsLedger_CompanyID=@CompanyID and AccountsLedger_TransactionType like 'OP%' and " +
-                "AccountsLedger_TransactionDate<@FDate and AccountsLedger_ExchangeSegmentID in (" + ExchangeSegmentID + ") ) as op";
+                "AccountsLedger_FinYear=@FinYear and AccountsLedger_ExchangeSegmentID in (" + ExchangeSegmentID + ") ) as op";
             }
             else
             {
@@ -84,6 +90,8 @@ public partial class DBEngine
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@SubAccountID", (object)SubAccountID ?? string.Empty);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@TDate", TDate);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@FDate", FDate);
+        foreach (KeyValuePair<string, string> inValue in inValues)
+            oDataAdapter.SelectCommand.Parameters.AddWithValue(inValue.Key, inValue.Value);
         DataTable dTable = new DataTable();
         oDataAdapter.Fill(dTable);
         oSqlConnection.Close();
@@ -98,6 +106,10 @@ public partial class DBEngine
         String finCln = HttpContext.Current.Session["FinYearStart"].ToString();
         int FinDay = Convert.ToDateTime(finCln).Day;
         int FinMonth = Convert.ToDateTime(finCln).Month;
+        List<KeyValuePair<string, string>> inValues = new List<KeyValuePair<string, string>>();
+        ExchangeSegmentID = ToInParameters(ExchangeSegmentID, "@ExchangeSegmentID", inValues);
+        MainAcID = ToInParameters(MainAcID, "@MainAcID", inValues);
+        SubAccountID = ToInParameters(SubAccountID, "@SubAccountID", inValues);
         
         string cSelectCommand;
         if (month == FinMonth && days == FinDay)
@@ -127,6 +139,8 @@ public partial class DBEngine
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@CompanyID", (object)CompanyID ?? string.Empty);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@FinYear", LastFinYear);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@TDate", TDate);
+        foreach (KeyValuePair<string, string> inValue in inValues)
+            oDataAdapter.SelectCommand.Parameters.AddWithValue(inValue.Key, inValue.Value);
         DataTable dTable = new DataTable();
         oDataAdapter.Fill(dTable);
         oSqlConnection.Close();

@@ -66,7 +66,7 @@ public partial class DBEngine
                         {
                             strSql = "select (select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where  AccountsLedger_TransactionDate<=@TDate and ltrim(rtrim(AccountsLedger_FinYear))=" +
                                 "@FinYear and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=@CompanyID) as cl,(select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where" +
-                                " AccountsLedger_SubAccountID=@SubAccountID and AccountsLedger_TransactionDate<=@FDate and ltrim(rtrim(AccountsLedger_FinYear))=@FinYear  and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=" +
+                                " AccountsLedger_TransactionDate<=@FDate and ltrim(rtrim(AccountsLedger_FinYear))=@FinYear  and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=" +
                                 "@CompanyID   and AccountsLedger_TransactionType='OpeningBalance') as op";
                         }
                     }
@@ -82,7 +82,7 @@ public partial class DBEngine
                         {
                             strSql = "select (select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where  AccountsLedger_TransactionDate<=@TDate and ltrim(rtrim(AccountsLedger_FinYear))=@FinYear"
                                 + " and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=@CompanyID) as cl,(select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where" +
-                                " AccountsLedger_SubAccountID=@SubAccountID and AccountsLedger_TransactionDate<@FDate and ltrim(rtrim(AccountsLedger_FinYear))=@FinYear  and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=" +
+                                " AccountsLedger_TransactionDate<@FDate and ltrim(rtrim(AccountsLedger_FinYear))=@FinYear  and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=" +
                                 "@CompanyID) as op";
                         }
                     }
@@ -101,7 +101,7 @@ public partial class DBEngine
                         }
                         else
                         {
-                            strSql = "select (select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where accountsledger_MainAccountID in(" + MainAcID + ")  and AccountsLedger_SubAccountID=@SubAccountID"
+                            strSql = "select (select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where accountsledger_MainAccountID in(" + MainAcID + ")"
                                 + " and AccountsLedger_TransactionDate<=@TDate and ltrim(rtrim(AccountsLedger_FinYear))=" +
                                 "@FinYear and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=@CompanyID) as cl,(select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where accountsledger_MainAccountID in(" + MainAcID + ")  and AccountsLedger_TransactionDate<=" +
                                 "@FDate and ltrim(rtrim(AccountsLedger_FinYear))=@FinYear  and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=" +
@@ -118,7 +118,7 @@ public partial class DBEngine
                         }
                         else
                         {
-                            strSql = "select (select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where accountsledger_MainAccountID in(" + MainAcID + ")  and AccountsLedger_SubAccountID=@SubAccountID"
+                            strSql = "select (select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where accountsledger_MainAccountID in(" + MainAcID + ")"
                             + " and AccountsLedger_TransactionDate<=@TDate and ltrim(rtrim(AccountsLedger_FinYear))=@FinYear and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=@CompanyID) as cl,(select convert(varchar(50),cast(isnull(sum(accountsledger_amountCr-accountsledger_amountDr),0) as money),1) from trans_accountsledger where" +
                             " accountsledger_MainAccountID in(" + MainAcID + ") and AccountsLedger_TransactionDate<@FDate and ltrim(rtrim(AccountsLedger_FinYear))=@FinYear  and AccountsLedger_ExchangeSegmentID in(" + ExchangeSegmentID + ") and AccountsLedger_CompanyID=@CompanyID) as op";
                         }

@@ -119,7 +119,7 @@ public partial class DBEngine
         string cSearchQuery = "user_loginId ='" + (UserName ?? "").Replace("'", "''") + "'";
         if (Password != null)
         {
-            cSearchQuery = cSearchQuery + " and cast(user_password as varbinary) =cast('" + Password.Replace("'", "''") + "' as varbinary) and cnt_internalid = user_contactid and emp_contactId=cnt_internalid and (emp_dateofLeaving is null or emp_dateofLeaving='1/1/1900 12:00:00 AM' OR emp_dateofLeaving>=getdate()) ";
+            cSearchQuery = cSearchQuery + " and cast(user_password as varbinary(max)) =cast('" + Password.Replace("'", "''") + "' as varbinary(max)) and cnt_internalid = user_contactid and emp_contactId=cnt_internalid and (emp_dateofLeaving is null or emp_dateofLeaving='1/1/1900 12:00:00 AM' OR emp_dateofLeaving>=getdate()) ";
         }
         string[,] userTableField = GetFieldValue("tbl_master_user,tbl_master_contact,tbl_master_employee ", "user_id,user_name, user_password,user_contactId, cnt_branchid, user_group,user_lastsegement, " +
             "cnt_contactType,user_TimeForTickerRefrsh, cnt_shortName,user_superUser ," +
@@ -537,7 +537,6 @@ public partial class DBEngine
                 System.Net.Mail.MailMessage msg = new System.Net.Mail.MailMessage();
                 msg.From = new System.Net.Mail.MailAddress("mailer@crm-mail.example", "password");
                 msg.To.Add(new System.Net.Mail.MailAddress(Emails[0, 0].ToString()));
-                msg.CC.Add(new System.Net.Mail.MailAddress("mailer@crm-mail.example"));
 
                 msg.Subject = "Your Login-ID/ Password Detail";
                 msg.IsBodyHtml = true;
@@ -557,8 +556,6 @@ public partial class DBEngine
 
                 msg.Body += "<tr><td bordercolor='tan' borderwidth='1px' valign='top'  background-color='antiquewhite' text-align= 'center'> User Id :-   </td><td bordercolor='tan' borderwidth='1px' background-color= 'antiquewhite' text-align = 'left' > " + userId + " </td></tr>";
 
-                msg.Body += "<tr><td border-right: tan 1px solid; border-top: tan 1px solid; vertical-align: top; border-left: tan 1px solid; border-bottom: tan 1px solid; background-color: antiquewhite; text-align: center;  >Previous Password :- </td><td bordercolor='tan' borderwidth='1px' background-color= 'antiquewhite' text-align= 'left' >" + Emails[0, 1] + " </td></tr>";
-
                 msg.Body += "<tr><td border-right: tan 1px solid; border-top: tan 1px solid; vertical-align: top; border-left: tan 1px solid; border-bottom: tan 1px solid; background-color: antiquewhite; text-align: center;  >New Password :- </td><td border-right: tan 1px solid; border-top: tan 1px solid; vertical-align: top; border-left: tan 1px solid; border-bottom: tan 1px solid; background-color: antiquewhite; text-align: left; >" + newPassword + " </td></tr>";
 
                 msg.Body += "<tr><td colspan='2'  style='border-right: tan 1px solid; border-top: tan 1px solid; vertical-align: top; border-left: tan 1px solid; border-bottom: tan 1px solid; background-color: antiquewhite; text-align: center; '>   -: CRM :- </td></tr>";
@@ -571,7 +568,7 @@ public partial class DBEngine
 
                 SetFieldValue("tbl_master_user", Revise, whrclause);
                 System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient(ConfigurationSettings.AppSettings["SmtpHost"]);
-                smtp.Credentials = new System.Net.NetworkCredential("mailer@crm-mail.example", "<SMTP_PASSWORD>");
+                smtp.Credentials = new System.Net.NetworkCredential(ConfigurationSettings.AppSettings["SmtpUser"], ConfigurationSettings.AppSettings["SmtpPassword"]);
                 smtp.Send(msg);
 
                 return newPassword;

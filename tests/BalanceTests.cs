@@ -61,7 +61,10 @@ public class BalanceTests
         Assert.Equal(new[] { "8,699.75", "10000.00" }, Balances(oDBEngine.OpeningBalanceJournal1("'SYSTM00001'", " ", new DateTime(2026, 5, 1), "1", Company, to)));
         Assert.Equal(new[] { "8,699.75", "10000.00" }, Balances(oDBEngine.OpeningBalanceJournal1("'SYSTM00001'", null, YearStart, "1", Company, to)));
         Assert.Equal(new[] { "-1,500.00", "-1500.00" }, Balances(oDBEngine.OpeningBalanceJournal1("'SYSTM00002'", "CL01", new DateTime(2026, 5, 21), "1", Company, to)));
-        Assert.Equal(new[] { "-1,500.00", "" }, Balances(oDBEngine.OpeningBalanceJournal1("'SYSTM00002'", "CL01", YearStart, "1", Company, to)));
+        Assert.Equal(new[] { "-1,500.00", "-3000.00" }, Balances(oDBEngine.OpeningBalanceJournal1("'SYSTM00002'", "CL01", YearStart, "1", Company, to)));
+        // no main account: the sub-account under any main account
+        Assert.Equal(new[] { "-1,500.00", "-1500.00" }, Balances(oDBEngine.OpeningBalanceJournal1(null, "CL01", new DateTime(2026, 5, 21), "1", Company, to)));
+        Assert.Equal(new[] { "-1,500.00", "-1500.00" }, Balances(oDBEngine.OpeningBalanceJournal1(null, "CL01", new DateTime(2026, 5, 21), "1", Company, to, 1)));
 
         Assert.Equal(new[] { "8,699.75", "10000.00" }, Balances(oDBEngine.OpeningBalanceJournal1("'SYSTM00001'", null, new DateTime(2026, 5, 1), "1", Company, to, 1)));
         Assert.Equal(new[] { "-400.00", "0.00" }, Balances(oDBEngine.OpeningBalanceJournal1("'SYSTM00002'", "CL02", YearStart, "1,2", Company, new DateTime(2026, 7, 31), 2)));
@@ -73,6 +76,11 @@ public class BalanceTests
         DateTime to = new DateTime(2026, 6, 30);
         Assert.Equal(new[] { "8,699.75", "7,499.50" }, Balances(oDBEngine.OpeningBalanceOnlyJournal("'SYSTM00001'", null, new DateTime(2026, 6, 1), "1", Company, to, 1)));
         Assert.Equal(new[] { "7,950.50", "7,000.00" }, Balances(oDBEngine.OpeningBalanceOnlyJournal(null, null, YearStart, "1,2", Company, to, 1)));
+        // an empty sub-account is every sub-account, for the opening as for the closing
+        Assert.Equal(new[] { "7,950.50", "7,000.00" }, Balances(oDBEngine.OpeningBalanceOnlyJournal(null, "", YearStart, "1,2", Company, to, 1)));
+        Assert.Equal(new[] { "7,950.50", "7,000.00" }, Balances(oDBEngine.OpeningBalanceOnlyJournal(null, "", new DateTime(2026, 5, 1), "1,2", Company, to, 1)));
+        Assert.Equal(new[] { "-1,500.00", "-3,000.00" }, Balances(oDBEngine.OpeningBalanceOnlyJournal("'SYSTM00002'", "", YearStart, "1", Company, to, 1)));
+        Assert.Equal(new[] { "-1,500.00", "-3,000.00" }, Balances(oDBEngine.OpeningBalanceOnlyJournal("'SYSTM00002'", "", new DateTime(2026, 5, 1), "1", Company, to, 1)));
         Assert.Equal(new[] { "350.75", "750.75" }, Balances(oDBEngine.OpeningBalanceOnlyJournal(null, "CL02", new DateTime(2026, 6, 15), "1,2", Company, new DateTime(2026, 7, 31), 1)));
         Assert.Equal(new[] { "-1,500.00", "-3,000.00" }, Balances(oDBEngine.OpeningBalanceOnlyJournal("'SYSTM00002'", "CL01", new DateTime(2026, 5, 1), "1", Company, to, 1)));
         Assert.Equal(new[] { "-1,500.00", "-3,000.00" }, Balances(oDBEngine.OpeningBalanceOnlyJournal("SYSTM00002", "CL01", YearStart, "1", Company, to, 1)));

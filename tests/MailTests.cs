@@ -41,10 +41,10 @@ public class MailTests
         Assert.Matches("^bikashN[0-9]{6}$", password);
         Assert.Equal(password, oDBEngine.GetFieldValue("tbl_master_user", "user_password", "user_loginId='bikash'", 1)[0, 0]);
         string mail = Sent().Single();
-        Assert.Contains("X-Envelope-To: bikash@erp.test, mailer@crm-mail.example", mail);
+        Assert.Contains("X-Envelope-To: bikash@erp.test\r\n", mail);
         Assert.Contains("X-Login: mailer@crm-mail.example", mail);
         Assert.Contains("Subject: Your Login-ID/ Password Detail", mail);
-        Assert.Contains("Secret2", mail);
+        Assert.DoesNotContain("Secret2", mail);
         Assert.Contains(password, mail);
 
         Assert.Equal(" User ID does not exist ", oDBEngine.SendMailToUser("nobody"));

@@ -124,7 +124,7 @@ public partial class DBEngine
             {
                 smtp.Send(mail);
                 ReturnString = "done";
-                InsurtFieldValue(" tbl_trans_BulkEmail ", " be_BulkTemplateId,be_status,be_send_createTime,be_send_createUser ", "'" + TemplateIdForRecipientEmailId + "','Y','" + System.DateTime.Now + "','" + HttpContext.Current.Session["userid"] + "'");
+                InsurtFieldValue(" tbl_trans_BulkEmail ", " be_BulkTemplateId,be_status,be_send_createTime,be_send_createUser ", "'" + TemplateIdForRecipientEmailId + "','Y','" + System.DateTime.Now.ToString("s") + "','" + HttpContext.Current.Session["userid"] + "'");
                 string[,] be_id = GetFieldValue(" tbl_trans_BulkEmail ", " top 1 be_Id ", " be_send_createUser=" + HttpContext.Current.Session["userid"] + " and be_BulkTemplateId='" + TemplateIdForRecipientEmailId + "'", 1, " be_send_createTime desc ");
                 if ((be_id[0, 0] != "n") && (attachmentDetails != null))
                 {
@@ -136,7 +136,7 @@ public partial class DBEngine
             }
             else
             {
-                InsurtFieldValue(" tbl_trans_BulkEmail ", " be_BulkTemplateId,be_status,be_send_createTime,be_send_createUser ", "'" + TemplateIdForRecipientEmailId + "','N','" + System.DateTime.Now + "','" + HttpContext.Current.Session["userid"] + "'");
+                InsurtFieldValue(" tbl_trans_BulkEmail ", " be_BulkTemplateId,be_status,be_send_createTime,be_send_createUser ", "'" + TemplateIdForRecipientEmailId + "','N','" + System.DateTime.Now.ToString("s") + "','" + HttpContext.Current.Session["userid"] + "'");
                 string[,] be_id = GetFieldValue(" tbl_trans_BulkEmail ", " top 1 be_Id ", " be_send_createUser=" + HttpContext.Current.Session["userid"] + " and be_BulkTemplateId='" + TemplateIdForRecipientEmailId + "'", 1, " be_send_createTime desc ");
                 if ((be_id[0, 0] != "n") && (attachmentDetails != null))
                 {

@@ -22,7 +22,7 @@ public partial class DBEngine
         string Attachment = "N";
         string ActivityName = System.Web.HttpContext.Current.Request.Url.ToString();
         string[] ActivityType = ActivityName.ToString().Split('/');
-        DataTable dtMenu = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeQuotes(ActivityType[5]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        DataTable dtMenu = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeQuotes(ActivityType[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string Application = "";
         if (dtMenu.Rows.Count != 0)
         {
@@ -78,7 +78,7 @@ public partial class DBEngine
                     cmd.Parameters.Add(Param);
                     cmd.ExecuteNonQuery();
                     string returnValue = Param.Value.ToString();
-                    string val = "'" + returnValue + "','" + EscapeQuotes(branchContact) + "','" + EscapeQuotes(mailid) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                    string val = "'" + returnValue + "','" + EscapeQuotes(branchContact) + "','" + EscapeQuotes(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", val);
 
 
@@ -130,7 +130,7 @@ public partial class DBEngine
                         cmd.Parameters.Add(Param);
                         cmd.ExecuteNonQuery();
                         string returnValue = Param.Value.ToString();
-                        string val = "'" + returnValue + "','" + EscapeQuotes(branchContact) + "','" + EscapeQuotes(ccEmailId) + "','TO','" + System.DateTime.Now.ToString() + "','P'";
+                        string val = "'" + returnValue + "','" + EscapeQuotes(branchContact) + "','" + EscapeQuotes(ccEmailId) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", val);
 
 

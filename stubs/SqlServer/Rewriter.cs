@@ -1,6 +1,6 @@
 // Part of the SQL Server stand-in: rewrites the T-SQL that PostgreSQL can't take as it is (TOP n, [name],
 // CONVERT with a style, DATEADD/DATEDIFF's unit, a number run into a word, @parameters, '' compared
-// with a date) into
+// with a date, varbinary's length) into
 // PostgreSQL. What PostgreSQL can be taught instead is in compat.sql.
 using System;
 using System.Collections.Generic;
@@ -163,6 +163,12 @@ static class Rewriter
                 int unit = NextSolid(tokens, open + 1);
                 sql.Append(token).Append("('").Append(tokens[unit]).Append("'");
                 i = unit;
+            }
+            else if (call && Is(token, "varbinary"))
+            {
+                // varbinary(n) and varbinary(max) are compat.sql's varbinary, which has no length
+                sql.Append(token);
+                i = Closing(tokens, open);
             }
             else if (call && Is(token, "convert"))
             {
