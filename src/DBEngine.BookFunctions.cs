@@ -85,9 +85,9 @@ public partial class DBEngine
         }
         GetConnection();
         SqlDataAdapter oDataAdapter = new SqlDataAdapter(cSelectCommand, oSqlConnection);
-        oDataAdapter.SelectCommand.Parameters.AddWithValue("@CompanyID", (object)CompanyID ?? string.Empty);
+        oDataAdapter.SelectCommand.Parameters.AddWithValue("@CompanyID", CompanyID ?? string.Empty);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@FinYear", LastFinYear);
-        oDataAdapter.SelectCommand.Parameters.AddWithValue("@SubAccountID", (object)SubAccountID ?? string.Empty);
+        oDataAdapter.SelectCommand.Parameters.AddWithValue("@SubAccountID", SubAccountID ?? string.Empty);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@TDate", TDate);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@FDate", FDate);
         foreach (KeyValuePair<string, string> inValue in inValues)
@@ -136,7 +136,7 @@ public partial class DBEngine
         }
         GetConnection();
         SqlDataAdapter oDataAdapter = new SqlDataAdapter(cSelectCommand, oSqlConnection);
-        oDataAdapter.SelectCommand.Parameters.AddWithValue("@CompanyID", (object)CompanyID ?? string.Empty);
+        oDataAdapter.SelectCommand.Parameters.AddWithValue("@CompanyID", CompanyID ?? string.Empty);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@FinYear", LastFinYear);
         oDataAdapter.SelectCommand.Parameters.AddWithValue("@TDate", TDate);
         foreach (KeyValuePair<string, string> inValue in inValues)

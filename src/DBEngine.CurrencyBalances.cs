@@ -179,9 +179,9 @@ public partial class DBEngine
         GetConnection();
         SqlDataAdapter SqlOpenDA = new SqlDataAdapter(SSQL, oSqlConnection);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@FinYear", FinYear);
-        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@CompanyID", (object)CompanyID ?? string.Empty);
-        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@MainAcID", (object)MainAcID ?? string.Empty);
-        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@SubAccountID", (object)SubAccountID ?? string.Empty);
+        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@CompanyID", CompanyID ?? string.Empty);
+        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@MainAcID", MainAcID ?? string.Empty);
+        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@SubAccountID", SubAccountID ?? string.Empty);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@TDate", TDate);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@FDate", FDate);
         foreach (KeyValuePair<string, string> inValue in inValues)
@@ -277,8 +277,8 @@ public partial class DBEngine
         GetConnection();
         SqlDataAdapter SqlOpenDA = new SqlDataAdapter(SSQL, oSqlConnection);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@FinYear", FinYear);
-        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@CompanyID", (object)CompanyID ?? string.Empty);
-        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@SubAccountID", (object)SubAccountID ?? string.Empty);
+        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@CompanyID", CompanyID ?? string.Empty);
+        SqlOpenDA.SelectCommand.Parameters.AddWithValue("@SubAccountID", SubAccountID ?? string.Empty);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@TradeCurrency", TcurrencyId);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@TDate", TDate);
         SqlOpenDA.SelectCommand.Parameters.AddWithValue("@FDate", FDate);
