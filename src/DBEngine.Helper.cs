@@ -458,13 +458,6 @@ public partial class DBEngine
         return changed;
     }
 
-    private string SqlQuote(string value)
-    {
-        if (value == null)
-            return value;
-        return value.Replace("'", "''");
-    }
-
     public void AddDataToDropDownList(string[,] listItems, DropDownList ComboBox)
     {
         ComboBox.Items.Clear();
@@ -728,7 +721,7 @@ public partial class DBEngine
     #region Populating the items to Existing Form
     public int populateFeild(System.Web.UI.WebControls.Table TableID, string TableName)
     {
-        string[,] resulttable = GetFieldValue("tbl_section", "sec_id, sec_table_id", "section_table_name = '" + SqlQuote(TableName) + "'", 2);
+        string[,] resulttable = GetFieldValue("tbl_section", "sec_id, sec_table_id", "section_table_name = '" + EscapeSqlLiteral(TableName) + "'", 2);
         string SQLQuery = "Select * from tbl_master_section where sec_id=" + resulttable[0, 0] + "and table_id=" + resulttable[0, 1];
         GetConnection();
         SqlCommand sckDatabaseComm = new SqlCommand(SQLQuery, oSqlConnection);
@@ -793,7 +786,7 @@ public partial class DBEngine
     {
         DataTable dtuser = new DataTable();
         dtuser = GetDataTable("tbl_master_employee INNER JOIN tbl_master_user ON tbl_master_employee.emp_contactId = tbl_master_user.user_contactId",
-            "emp_id,emp_contactid", " user_id = '" + SqlQuote(UserId) + "'");
+            "emp_id,emp_contactid", " user_id = '" + EscapeSqlLiteral(UserId) + "'");
         if (dtuser.Rows.Count != 0)
         {
             temp = getUser(dtuser.Rows[0][0].ToString(), temp);
@@ -843,7 +836,7 @@ public partial class DBEngine
         DataTable dtuser = new DataTable();
         string EmpId = "";
         dtuser = GetDataTable("tbl_master_employee ",
-            "emp_id,emp_contactid", " emp_contactid = '" + SqlQuote(InternalId) + "'");
+            "emp_id,emp_contactid", " emp_contactid = '" + EscapeSqlLiteral(InternalId) + "'");
         if (dtuser.Rows.Count != 0)
         {
             temp = getUser(dtuser.Rows[0][0].ToString(), temp);
@@ -859,7 +852,7 @@ public partial class DBEngine
     {
         DataTable dtuser = new DataTable();
         dtuser = GetDataTable("tbl_master_employee INNER JOIN tbl_master_user ON tbl_master_employee.emp_contactId = tbl_master_user.user_contactId",
-            "emp_id,emp_contactid", " user_id = '" + SqlQuote(UserId) + "'");
+            "emp_id,emp_contactid", " user_id = '" + EscapeSqlLiteral(UserId) + "'");
         if (dtuser.Rows.Count != 0)
         {
             temp = getUser(dtuser.Rows[0][0].ToString(), temp);
@@ -897,7 +890,7 @@ public partial class DBEngine
     {
         DataTable dtuser = new DataTable();
         dtuser = GetDataTable("tbl_master_employee INNER JOIN tbl_master_user ON tbl_master_employee.emp_contactId = tbl_master_user.user_contactId inner join tbl_trans_employeeCTC on tbl_trans_employeeCTC.emp_cntId = tbl_master_employee.emp_contactId ",
-            "tbl_master_employee.emp_id,emp_contactid,emp_branch", " user_id = '" + SqlQuote(UserId) + "' and emp_branch= '" + SqlQuote(BranchId) + "' and tbl_trans_employeeCTC.emp_effectiveuntil is null");
+            "tbl_master_employee.emp_id,emp_contactid,emp_branch", " user_id = '" + EscapeSqlLiteral(UserId) + "' and emp_branch= '" + EscapeSqlLiteral(BranchId) + "' and tbl_trans_employeeCTC.emp_effectiveuntil is null");
         if (dtuser.Rows.Count != 0)
         {
             temp = getUser(dtuser.Rows[0][0].ToString(), temp);
@@ -937,7 +930,7 @@ public partial class DBEngine
         DataTable dtuser = new DataTable();
         string EmpContactId = "";
         dtuser = GetDataTable("tbl_master_employee INNER JOIN tbl_master_user ON tbl_master_employee.emp_contactId = tbl_master_user.user_contactId",
-            "emp_id,emp_contactid", " user_id = '" + SqlQuote(UserId) + "'");
+            "emp_id,emp_contactid", " user_id = '" + EscapeSqlLiteral(UserId) + "'");
         if (dtuser.Rows.Count != 0)
         {
             temp = getUser(dtuser.Rows[0][0].ToString(), temp);

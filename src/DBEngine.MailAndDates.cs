@@ -22,7 +22,7 @@ public partial class DBEngine
         string Attachment = "N";
         string ActivityName = System.Web.HttpContext.Current.Request.Url.ToString();
         string[] ActivityType = ActivityName.ToString().Split('/');
-        DataTable dtMenu = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeQuotes(ActivityType[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        DataTable dtMenu = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(ActivityType[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string Application = "";
         if (dtMenu.Rows.Count != 0)
         {
@@ -78,14 +78,14 @@ public partial class DBEngine
                     cmd.Parameters.Add(Param);
                     cmd.ExecuteNonQuery();
                     string returnValue = Param.Value.ToString();
-                    string val = "'" + returnValue + "','" + EscapeQuotes(branchContact) + "','" + EscapeQuotes(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
+                    string val = "'" + returnValue + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", val);
 
 
                 }
             }
 
-            DataTable dt = oDBEngine.GetDataTable(" TBL_MASTER_GROUPMASTER ", "gpm_ccemailid", "gpm_code = '" + EscapeQuotes(last) + "'");
+            DataTable dt = oDBEngine.GetDataTable(" TBL_MASTER_GROUPMASTER ", "gpm_ccemailid", "gpm_code = '" + EscapeSqlLiteral(last) + "'");
             if (dt.Rows.Count > 0)
             {
                 string ccEmailId = dt.Rows[0]["gpm_ccemailID"].ToString();
@@ -130,7 +130,7 @@ public partial class DBEngine
                         cmd.Parameters.Add(Param);
                         cmd.ExecuteNonQuery();
                         string returnValue = Param.Value.ToString();
-                        string val = "'" + returnValue + "','" + EscapeQuotes(branchContact) + "','" + EscapeQuotes(ccEmailId) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
+                        string val = "'" + returnValue + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(ccEmailId) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", val);
 
 
@@ -148,11 +148,6 @@ public partial class DBEngine
         }
 
 
-    }
-
-    private static string EscapeQuotes(string value)
-    {
-        return value == null ? null : value.Replace("'", "''");
     }
 
     #endregion
@@ -277,7 +272,7 @@ public partial class DBEngine
             lastActivityMenuNames = "";
         }
         Count = 1;
-        DataTable dt = GetDataTable(" tbl_trans_menu ", " mun_parentid,mnu_menuName ", " mnu_id= '" + EscapeQuotes(BranchId) + "'");
+        DataTable dt = GetDataTable(" tbl_trans_menu ", " mun_parentid,mnu_menuName ", " mnu_id= '" + EscapeSqlLiteral(BranchId) + "'");
         if (dt.Rows.Count != 0)
         {
             for (int i = 0; i < dt.Rows.Count; i++)
@@ -317,7 +312,7 @@ public partial class DBEngine
             }
         }
         DataTable dt =
-    GetDataTable("master_templateDetails", " TMPLT_USEDFOR,TMPLT_CONTENT  ", "Tmplt_ID='" + EscapeQuotes(TepmlateID) + "'");
+    GetDataTable("master_templateDetails", " TMPLT_USEDFOR,TMPLT_CONTENT  ", "Tmplt_ID='" + EscapeSqlLiteral(TepmlateID) + "'");
         string ReplaceContent = string.Empty;
         if (dt.Rows.Count > 0 && dtTemplate.Rows.Count > 0)
         {
@@ -439,7 +434,7 @@ public partial class DBEngine
 
         if (DateString != null && DateString.Trim() != string.Empty)
         {
-            DateString = EscapeQuotes(DateString);
+            DateString = EscapeSqlLiteral(DateString);
             if (DateConvertFrom.ToString() == "UTCToDateTime")
             {
                 strSQLQuery = @"SELECT 

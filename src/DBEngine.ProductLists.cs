@@ -101,10 +101,6 @@ public partial class DBEngine
         return GetDataTable("Master_Products", "Ltrim(Rtrim(Products_Name)) +' ['+ \r\n            (Select Ltrim(Rtrim(ProductType_Name)) from Master_ProductTypes Where ProductType_ID=Products_ProductTypeID)+']' as dd,Products_ID", " ProductSubType_ApplicableType in (" + applicableTypeStr + ")");
 
     }
-    private static string EscapeSqlText(string value)
-    {
-        return value == null ? null : value.Replace("'", "''");
-    }
     public bool SendReport_NSDL_CSDLLegder(string emailbdy, string contactid, string billdate, string Subject, string vTypeNSDLCSDL,string vDPid)
     {
         string attachment = "N";
@@ -112,7 +108,7 @@ public partial class DBEngine
         string Url = HttpContext.Current.Request.Url.ToString();
 
         string[] mName = Url.ToString().Split('/');
-        DataTable dtM = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlText(mName[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        DataTable dtM = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(mName[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string inventorycreateApplicationId = "";
         if (dtM.Rows.Count != 0)
         {
@@ -129,7 +125,7 @@ public partial class DBEngine
 
             #region Mail To ReciptList
 
-            DataTable dtT = GetDataTable(" tbl_master_email ", "top 1 *", "eml_cntId='" + EscapeSqlText(contactid) + "' and len(isnull(eml_email,''))>0 ");
+            DataTable dtT = GetDataTable(" tbl_master_email ", "top 1 *", "eml_cntId='" + EscapeSqlLiteral(contactid) + "' and len(isnull(eml_email,''))>0 ");
 
             string ToEmail = "";
             string ccEmail = "";
@@ -144,7 +140,7 @@ public partial class DBEngine
             {
                 string vemp = HttpContext.Current.Session["usercontactID"].ToString();
 
-                DataTable dtCmp = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + EscapeSqlText(vemp) + "' and emp_effectiveuntil is null)");
+                DataTable dtCmp = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + EscapeSqlLiteral(vemp) + "' and emp_effectiveuntil is null)");
 
                 string cmpintid = dtCmp.Rows[0]["cmp_internalid"].ToString();
                 DataTable dttems = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + HttpContext.Current.Session["userlastsegment"].ToString() + "'");
@@ -154,17 +150,17 @@ public partial class DBEngine
                 if (vTypeNSDLCSDL == "SYSTM00042~CDSL Clients")
                 {
 
-                    dtNames = GetDataTable(" Master_CdslClients  ", "(isnull(RTRIM(CdslClients_FirstHolderName),'')+' ['+cast(isnull(CdslClients_BenAccountNumber,'') as varchar)+']') as ClientName", "CdslClients_BenAccountNumber='" + EscapeSqlText(contactid.Substring(8,8).ToString()) + "' ");
+                    dtNames = GetDataTable(" Master_CdslClients  ", "(isnull(RTRIM(CdslClients_FirstHolderName),'')+' ['+cast(isnull(CdslClients_BenAccountNumber,'') as varchar)+']') as ClientName", "CdslClients_BenAccountNumber='" + EscapeSqlLiteral(contactid.Substring(8,8).ToString()) + "' ");
                 }
                 else if (vTypeNSDLCSDL == "SYSTM00043~NSDL Clients")
                 {
 
-                    dtNames = GetDataTable(" Master_NsdlClients  ", "(isnull(RTRIM(NsdlClients_BenFirstHolderName),'')+' ['+cast(isnull(NsdlClients_BenAccountID,'') as varchar)+']') as ClientName", "NsdlClients_BenAccountID='" + EscapeSqlText(contactid.Substring(8, 8).ToString()) + "' ");
+                    dtNames = GetDataTable(" Master_NsdlClients  ", "(isnull(RTRIM(NsdlClients_BenFirstHolderName),'')+' ['+cast(isnull(NsdlClients_BenAccountID,'') as varchar)+']') as ClientName", "NsdlClients_BenAccountID='" + EscapeSqlLiteral(contactid.Substring(8, 8).ToString()) + "' ");
                 }
                 else
                 {
 
-                dtNames = GetDataTable(" tbl_master_Contact  ", "(isnull(RTRIM(cnt_firstName),'')+' '+isnull(RTRIM(cnt_middleName),'')+' '+isnull(RTRIM(cnt_lastName),'')+' ['+isnull(cnt_UCC,'')+']') as ClientName", "cnt_internalId='" + EscapeSqlText(contactid) + "' ");
+                dtNames = GetDataTable(" tbl_master_Contact  ", "(isnull(RTRIM(cnt_firstName),'')+' '+isnull(RTRIM(cnt_middleName),'')+' '+isnull(RTRIM(cnt_lastName),'')+' ['+isnull(cnt_UCC,'')+']') as ClientName", "cnt_internalId='" + EscapeSqlLiteral(contactid) + "' ");
                 }
                 string  ClientName = dtNames.Rows[0]["ClientName"].ToString();
                 //new email From 
@@ -200,7 +196,7 @@ public partial class DBEngine
 
                     cmd.ExecuteNonQuery();
                     string Emails_IDNew = OutputNewID.Value.ToString();
-                    string CollVal = "'" + Emails_IDNew + "','" + EscapeSqlText(contactid) + "','" + EscapeSqlText(ToEmail) + "','TO','" + DateTime.Now.ToString("s") + "','P'";
+                    string CollVal = "'" + Emails_IDNew + "','" + EscapeSqlLiteral(contactid) + "','" + EscapeSqlLiteral(ToEmail) + "','TO','" + DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", CollVal);
                 }
 
@@ -211,7 +207,7 @@ public partial class DBEngine
 
                 string vemp = HttpContext.Current.Session["usercontactID"].ToString();
 
-                DataTable dtCmp = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + EscapeSqlText(vemp) + "' and emp_effectiveuntil is null)");
+                DataTable dtCmp = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + EscapeSqlLiteral(vemp) + "' and emp_effectiveuntil is null)");
 
                 string cmpintid = dtCmp.Rows[0]["cmp_internalid"].ToString();
                 DataTable dttems = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + HttpContext.Current.Session["userlastsegment"].ToString() + "'");
@@ -221,17 +217,17 @@ public partial class DBEngine
                 if (vTypeNSDLCSDL == "SYSTM00042~CDSL Clients")
                 {
 
-                    dtNames = GetDataTable(" Master_CdslClients  ", "(isnull(RTRIM(CdslClients_FirstHolderName),'')+' ['+cast(isnull(CdslClients_BenAccountNumber,'') as varchar)+']') as ClientName", "CdslClients_BenAccountNumber='" + EscapeSqlText(contactid.Substring(8, 8).ToString()) + "' ");
+                    dtNames = GetDataTable(" Master_CdslClients  ", "(isnull(RTRIM(CdslClients_FirstHolderName),'')+' ['+cast(isnull(CdslClients_BenAccountNumber,'') as varchar)+']') as ClientName", "CdslClients_BenAccountNumber='" + EscapeSqlLiteral(contactid.Substring(8, 8).ToString()) + "' ");
                 }
                 else if (vTypeNSDLCSDL == "SYSTM00043~NSDL Clients")
                 {
 
-                    dtNames = GetDataTable(" Master_NsdlClients  ", "(isnull(RTRIM(NsdlClients_BenFirstHolderName),'')+' ['+cast(isnull(NsdlClients_BenAccountID,'') as varchar)+']') as ClientName", "NsdlClients_BenAccountID='" + EscapeSqlText(contactid.Substring(8, 8).ToString()) + "' ");
+                    dtNames = GetDataTable(" Master_NsdlClients  ", "(isnull(RTRIM(NsdlClients_BenFirstHolderName),'')+' ['+cast(isnull(NsdlClients_BenAccountID,'') as varchar)+']') as ClientName", "NsdlClients_BenAccountID='" + EscapeSqlLiteral(contactid.Substring(8, 8).ToString()) + "' ");
                 }
                 else
                 {
 
-                    dtNames = GetDataTable(" tbl_master_Contact  ", "(isnull(RTRIM(cnt_firstName),'')+' '+isnull(RTRIM(cnt_middleName),'')+' '+isnull(RTRIM(cnt_lastName),'')+' ['+isnull(cnt_UCC,'')+']') as ClientName", "cnt_internalId='" + EscapeSqlText(contactid) + "' ");
+                    dtNames = GetDataTable(" tbl_master_Contact  ", "(isnull(RTRIM(cnt_firstName),'')+' '+isnull(RTRIM(cnt_middleName),'')+' '+isnull(RTRIM(cnt_lastName),'')+' ['+isnull(cnt_UCC,'')+']') as ClientName", "cnt_internalId='" + EscapeSqlLiteral(contactid) + "' ");
                 }
                 string ClientName = dtNames.Rows[0]["ClientName"].ToString();
                 //new email From 
@@ -267,7 +263,7 @@ public partial class DBEngine
 
                     cmd.ExecuteNonQuery();
                     string Emails_IDNew = OutputNewID.Value.ToString();
-                    string CollVal = "'" + Emails_IDNew + "','" + EscapeSqlText(contactid) + "','" + EscapeSqlText(ccEmail) + "','TO','" + DateTime.Now.ToString("s") + "','P'";
+                    string CollVal = "'" + Emails_IDNew + "','" + EscapeSqlLiteral(contactid) + "','" + EscapeSqlLiteral(ccEmail) + "','TO','" + DateTime.Now.ToString("s") + "','P'";
                     InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", CollVal);
                 }
 
