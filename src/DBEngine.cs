@@ -13,7 +13,6 @@ using System.Data.SqlClient;
 public partial class DBEngine
 {
 
-        string oSqlConnection1;
     private string list_of_ids;
     private SqlConnection oSqlConnection = new SqlConnection();
 
@@ -209,30 +208,30 @@ public partial class DBEngine
             
             getAccessPages();
             
-            string[] ExcgID = GetFieldValue1("tbl_master_segment", "Seg_Name", "Seg_id=" + HttpContext.Current.Session["userlastsegment"], 1);
-            string[] routes = ExcgID[0].Split('-');
-            if (routes.Length > 1)
+            string[] SegmentName = GetFieldValue1("tbl_master_segment", "Seg_Name", "Seg_id=" + HttpContext.Current.Session["userlastsegment"], 1);
+            string[] SegmentNameParts = SegmentName[0].Split('-');
+            if (SegmentNameParts.Length > 1)
             {
-                string[] ExchangeSegmentID = GetFieldValue1("Master_ExchangeSegments MES,Master_Exchange ME", "MES.ExchangeSegment_ID", "MES.ExchangeSegment_Code='" + routes[1] + "'And MES.ExchangeSegment_ExchangeID=ME.Exchange_ID AND ME.Exchange_ShortName='" + routes[0] + "'", 1);
+                string[] ExchangeSegmentID = GetFieldValue1("Master_ExchangeSegments MES,Master_Exchange ME", "MES.ExchangeSegment_ID", "MES.ExchangeSegment_Code='" + SegmentNameParts[1] + "'And MES.ExchangeSegment_ExchangeID=ME.Exchange_ID AND ME.Exchange_ShortName='" + SegmentNameParts[0] + "'", 1);
                 HttpContext.Current.Session["ExchangeSegmentID"] = ExchangeSegmentID[0].ToString();
             }
 
-            if (routes[0] =="Accounts")
+            if (SegmentNameParts[0] =="Accounts")
             {
-                string[] _ledgerCategory = GetFieldValue1("Master_ExchangeSegments MES,Master_Exchange ME", "MES.ExchangeSegment_ID", "MES.ExchangeSegment_Code='ACC'And MES.ExchangeSegment_ExchangeID=ME.Exchange_ID AND ME.Exchange_ShortName='" + routes[0] + "'", 1);
-                HttpContext.Current.Session["ExchangeSegmentID"] = _ledgerCategory[0].ToString();
+                string[] ExchangeSegmentID = GetFieldValue1("Master_ExchangeSegments MES,Master_Exchange ME", "MES.ExchangeSegment_ID", "MES.ExchangeSegment_Code='ACC'And MES.ExchangeSegment_ExchangeID=ME.Exchange_ID AND ME.Exchange_ShortName='" + SegmentNameParts[0] + "'", 1);
+                HttpContext.Current.Session["ExchangeSegmentID"] = ExchangeSegmentID[0].ToString();
             }
 
-            if (routes[0] == "InvestPool")
+            if (SegmentNameParts[0] == "InvestPool")
             {
-                string[] _ledgerCategory = GetFieldValue1("Master_ExchangeSegments MES,Master_Exchange ME", "MES.ExchangeSegment_ID", "MES.ExchangeSegment_Code='ACC'And MES.ExchangeSegment_ExchangeID=ME.Exchange_ID AND ME.Exchange_ShortName='" + routes[0] + "'", 1);
-                HttpContext.Current.Session["ExchangeSegmentID"] = _ledgerCategory[0].ToString();
+                string[] ExchangeSegmentID = GetFieldValue1("Master_ExchangeSegments MES,Master_Exchange ME", "MES.ExchangeSegment_ID", "MES.ExchangeSegment_Code='ACC'And MES.ExchangeSegment_ExchangeID=ME.Exchange_ID AND ME.Exchange_ShortName='" + SegmentNameParts[0] + "'", 1);
+                HttpContext.Current.Session["ExchangeSegmentID"] = ExchangeSegmentID[0].ToString();
             }
 
-            if (routes[0] == "Store")
+            if (SegmentNameParts[0] == "Store")
             {
-                string[] _storeCategory = GetFieldValue1("Master_ExchangeSegments MES,Master_Exchange ME", "MES.ExchangeSegment_ID", "MES.ExchangeSegment_Code='STOR'And MES.ExchangeSegment_ExchangeID=ME.Exchange_ID AND ME.Exchange_ShortName='" + routes[0] + "'", 1);
-                HttpContext.Current.Session["ExchangeSegmentID"] = _storeCategory[0].ToString();
+                string[] ExchangeSegmentID = GetFieldValue1("Master_ExchangeSegments MES,Master_Exchange ME", "MES.ExchangeSegment_ID", "MES.ExchangeSegment_Code='STOR'And MES.ExchangeSegment_ExchangeID=ME.Exchange_ID AND ME.Exchange_ShortName='" + SegmentNameParts[0] + "'", 1);
+                HttpContext.Current.Session["ExchangeSegmentID"] = ExchangeSegmentID[0].ToString();
             }
             if (HttpContext.Current.Session["userlastsegment"].ToString() != "")
             {
