@@ -20,9 +20,9 @@ public partial class DBEngine
     {
         DBEngine oDBEngine = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
         string Attachment = "N";
-        string ActivityName = System.Web.HttpContext.Current.Request.Url.ToString();
-        string[] ActivityType = ActivityName.ToString().Split('/');
-        DataTable dtMenu = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(ActivityType[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        string Url = System.Web.HttpContext.Current.Request.Url.ToString();
+        string[] UrlParts = Url.ToString().Split('/');
+        DataTable dtMenu = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string Application = "";
         if (dtMenu.Rows.Count != 0)
         {
@@ -40,8 +40,8 @@ public partial class DBEngine
 
                 string contactid = System.Web.HttpContext.Current.Session["usercontactID"].ToString();
               
-                DataTable dtGrp = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + contactid + "' and emp_effectiveuntil is null)");
-                string branchHierarchy = dtGrp.Rows[0]["cmp_internalid"].ToString();
+                DataTable dtCompany = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + contactid + "' and emp_effectiveuntil is null)");
+                string CompanyId = dtCompany.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSegment = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string segmentName = dtSegment.Rows[0]["seg_name"].ToString();
               
@@ -94,8 +94,8 @@ public partial class DBEngine
 
                     string contactid = System.Web.HttpContext.Current.Session["usercontactID"].ToString();
 
-                    DataTable dtGrp = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + contactid + "' and emp_effectiveuntil is null)");
-                    string branchHierarchy = dtGrp.Rows[0]["cmp_internalid"].ToString();
+                    DataTable dtCompany = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + contactid + "' and emp_effectiveuntil is null)");
+                    string CompanyId = dtCompany.Rows[0]["cmp_internalid"].ToString();
                     DataTable dtSegment = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                     string segmentName = dtSegment.Rows[0]["seg_name"].ToString();
 

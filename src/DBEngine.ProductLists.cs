@@ -107,16 +107,16 @@ public partial class DBEngine
         
         string Url = HttpContext.Current.Request.Url.ToString();
 
-        string[] mName = Url.ToString().Split('/');
-        DataTable dtM = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(mName[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
-        string inventorycreateApplicationId = "";
+        string[] UrlParts = Url.ToString().Split('/');
+        DataTable dtM = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        string createApplicationId = "";
         if (dtM.Rows.Count != 0)
         {
-            inventorycreateApplicationId = dtM.Rows[0]["mnu_id"].ToString();
+            createApplicationId = dtM.Rows[0]["mnu_id"].ToString();
         }
         else
         {
-            inventorycreateApplicationId = "";
+            createApplicationId = "";
         }
 
         try
@@ -143,9 +143,9 @@ public partial class DBEngine
                 DataTable dtCmp = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + EscapeSqlLiteral(vemp) + "' and emp_effectiveuntil is null)");
 
                 string cmpintid = dtCmp.Rows[0]["cmp_internalid"].ToString();
-                DataTable dttems = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + HttpContext.Current.Session["userlastsegment"].ToString() + "'");
+                DataTable dtSegment = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + HttpContext.Current.Session["userlastsegment"].ToString() + "'");
 
-                string vtems = dttems.Rows[0]["seg_name"].ToString();
+                string vSegment = dtSegment.Rows[0]["seg_name"].ToString();
                 DataTable dtNames = new DataTable();
                 if (vTypeNSDLCSDL == "SYSTM00042~CDSL Clients")
                 {
@@ -181,14 +181,14 @@ public partial class DBEngine
 
                     cmd.Parameters.AddWithValue("@Emails_SenderEmailID", empEmailMail);
                     cmd.Parameters.AddWithValue("@Emails_Subject", Subject);
-                    String Body = "<table width=" + "\"" + "100%" + "\"" + "><tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">Name:" + ClientName + "</td></tr><tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">" + Subject + "</td></tr> <tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">Segment: " + vtems + "</td></tr><tr><td>" + emailbdy + "</td></tr></table>";
+                    String Body = "<table width=" + "\"" + "100%" + "\"" + "><tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">Name:" + ClientName + "</td></tr><tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">" + Subject + "</td></tr> <tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">Segment: " + vSegment + "</td></tr><tr><td>" + emailbdy + "</td></tr></table>";
                     cmd.Parameters.AddWithValue("@Emails_Content", Body);
                     cmd.Parameters.AddWithValue("@Emails_HasAttachement", attachment);
-                    cmd.Parameters.AddWithValue("@Emails_CreateApplication", inventorycreateApplicationId);
+                    cmd.Parameters.AddWithValue("@Emails_CreateApplication", createApplicationId);
                     cmd.Parameters.AddWithValue("@Emails_CreateUser", HttpContext.Current.Session["userid"]);
                     cmd.Parameters.AddWithValue("@Emails_Type", "N");
                     cmd.Parameters.AddWithValue("@Emails_CompanyID", HttpContext.Current.Session["LastCompany"].ToString());
-                    cmd.Parameters.AddWithValue("@Emails_Segment", vtems);
+                    cmd.Parameters.AddWithValue("@Emails_Segment", vSegment);
 
                     SqlParameter OutputNewID = new SqlParameter("@result", SqlDbType.BigInt);
                     OutputNewID.Direction = ParameterDirection.Output;
@@ -210,9 +210,9 @@ public partial class DBEngine
                 DataTable dtCmp = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + EscapeSqlLiteral(vemp) + "' and emp_effectiveuntil is null)");
 
                 string cmpintid = dtCmp.Rows[0]["cmp_internalid"].ToString();
-                DataTable dttems = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + HttpContext.Current.Session["userlastsegment"].ToString() + "'");
+                DataTable dtSegment = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + HttpContext.Current.Session["userlastsegment"].ToString() + "'");
 
-                string vtems = dttems.Rows[0]["seg_name"].ToString();
+                string vSegment = dtSegment.Rows[0]["seg_name"].ToString();
                 DataTable dtNames = new DataTable();
                 if (vTypeNSDLCSDL == "SYSTM00042~CDSL Clients")
                 {
@@ -248,14 +248,14 @@ public partial class DBEngine
 
                     cmd.Parameters.AddWithValue("@Emails_SenderEmailID", empEmailMail);
                     cmd.Parameters.AddWithValue("@Emails_Subject", Subject);
-                    String Body = "<table width=" + "\"" + "100%" + "\"" + "><tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">Name:" + ClientName + "</td></tr><tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">" + Subject + "</td></tr> <tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">Segment: " + vtems + "</td></tr><tr><td>" + emailbdy + "</td></tr></table>";
+                    String Body = "<table width=" + "\"" + "100%" + "\"" + "><tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">Name:" + ClientName + "</td></tr><tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">" + Subject + "</td></tr> <tr><td align=" + "\"" + "left" + "\"" + " style=" + "\"" + "font-weight:bold;font-size:12px;" + "\"" + ">Segment: " + vSegment + "</td></tr><tr><td>" + emailbdy + "</td></tr></table>";
                     cmd.Parameters.AddWithValue("@Emails_Content", Body);
                     cmd.Parameters.AddWithValue("@Emails_HasAttachement", attachment);
-                    cmd.Parameters.AddWithValue("@Emails_CreateApplication", inventorycreateApplicationId);
+                    cmd.Parameters.AddWithValue("@Emails_CreateApplication", createApplicationId);
                     cmd.Parameters.AddWithValue("@Emails_CreateUser", HttpContext.Current.Session["userid"]);
                     cmd.Parameters.AddWithValue("@Emails_Type", "N");
                     cmd.Parameters.AddWithValue("@Emails_CompanyID", HttpContext.Current.Session["LastCompany"].ToString());
-                    cmd.Parameters.AddWithValue("@Emails_Segment", vtems);
+                    cmd.Parameters.AddWithValue("@Emails_Segment", vSegment);
 
                     SqlParameter OutputNewID = new SqlParameter("@result", SqlDbType.BigInt);
                     OutputNewID.Direction = ParameterDirection.Output;

@@ -19,8 +19,8 @@ public partial class DBEngine
 
         string HasAttachment = "N";
         string Url = System.Web.HttpContext.Current.Request.Url.ToString();
-        string[] Url1 = Url.ToString().Split('/');
-        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
+        string[] UrlParts = Url.ToString().Split('/');
+        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
         string app;
         if (dt_app.Rows.Count != 0)
         {
@@ -45,8 +45,8 @@ public partial class DBEngine
                 string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string Segment = dtSeg.Rows[0]["seg_name"].ToString();
-                DataTable dtQry23 = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
-                string compnyName = dtQry23.Rows[0]["cmp_Name"].ToString();
+                DataTable dtCompanyName = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
+                string compnyName = dtCompanyName.Rows[0]["cmp_Name"].ToString();
 
                 string EmployId = "";
                 //Email of the employee who is logged in
@@ -94,8 +94,8 @@ public partial class DBEngine
                     string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                     DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                     string Segment = dtSeg.Rows[0]["seg_name"].ToString();
-                    DataTable dtQry23 = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
-                    string compnyName = dtQry23.Rows[0]["cmp_Name"].ToString();
+                    DataTable dtCompanyName = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
+                    string compnyName = dtCompanyName.Rows[0]["cmp_Name"].ToString();
 
                     string EmployId = "";
                     //Email of the employee who is logged in
@@ -153,8 +153,8 @@ public partial class DBEngine
 
         string HasAttachment = "N";
         string Url = System.Web.HttpContext.Current.Request.Url.ToString();
-        string[] Url1 = Url.ToString().Split('/');
-        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
+        string[] UrlParts = Url.ToString().Split('/');
+        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
         string app;
         if (dt_app.Rows.Count != 0)
         {
@@ -176,8 +176,8 @@ public partial class DBEngine
                 string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string Segment = dtSeg.Rows[0]["seg_name"].ToString();
-                DataTable dtQry23 = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
-                string compnyName = dtQry23.Rows[0]["cmp_Name"].ToString();
+                DataTable dtCompanyName = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
+                string compnyName = dtCompanyName.Rows[0]["cmp_Name"].ToString();
 
                 string EmployId = "";
                 //Email of the employee who is logged in
@@ -226,8 +226,8 @@ public partial class DBEngine
                     string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                     DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                     string Segment = dtSeg.Rows[0]["seg_name"].ToString();
-                    DataTable dtQry23 = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
-                    string compnyName = dtQry23.Rows[0]["cmp_Name"].ToString();
+                    DataTable dtCompanyName = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
+                    string compnyName = dtCompanyName.Rows[0]["cmp_Name"].ToString();
 
                     string EmployId = "";
                     //Email of the employee who is logged in
@@ -281,8 +281,8 @@ public partial class DBEngine
 
         string HasAttachment = "N";
         string Url = System.Web.HttpContext.Current.Request.Url.ToString();
-        string[] Url1 = Url.ToString().Split('/');
-        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
+        string[] UrlParts = Url.ToString().Split('/');
+        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
         string app;
         if (dt_app.Rows.Count != 0)
         {
@@ -306,8 +306,8 @@ public partial class DBEngine
                 string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string Segment = dtSeg.Rows[0]["seg_name"].ToString();
-                DataTable dtQry23 = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
-                string compnyName = dtQry23.Rows[0]["cmp_Name"].ToString();
+                DataTable dtCompanyName = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
+                string compnyName = dtCompanyName.Rows[0]["cmp_Name"].ToString();
 
                 string EmployId = "";
                 //Email of the employee who is logged in
@@ -360,8 +360,8 @@ public partial class DBEngine
 
         string HasAttachment = "N";
         string Url = System.Web.HttpContext.Current.Request.Url.ToString();
-        string[] Url1 = Url.ToString().Split('/');
-        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(Url1[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
+        string[] UrlParts = Url.ToString().Split('/');
+        DataTable dt_app = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].Split('?')[0]) + "%' and mnu_segmentid='" + System.Web.HttpContext.Current.Session["userlastsegment"] + "'");
         string app;
         if (dt_app.Rows.Count != 0)
         {
@@ -385,8 +385,8 @@ public partial class DBEngine
                 string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string Segment = dtSeg.Rows[0]["seg_name"].ToString();
-                DataTable dtQry23 = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
-                string compnyName = dtQry23.Rows[0]["cmp_Name"].ToString();
+                DataTable dtCompanyName = GetDataTable(" tbl_master_company  ", "cmp_Name", "cmp_internalid='" + System.Web.HttpContext.Current.Session["LastCompany"] + "' ");
+                string compnyName = dtCompanyName.Rows[0]["cmp_Name"].ToString();
 
                 string EmployId = "";
                 //Email of the employee who is logged in

@@ -20,9 +20,9 @@ public partial class DBEngine
     {
         String HasAttch = "N";
         string URL = HttpContext.Current.Request.Url.ToString();
-        string[] sp = URL.ToString().Split('/');
+        string[] UrlParts = URL.ToString().Split('/');
         System.Data.DataTable dtModuleID;
-        dtModuleID = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(sp[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        dtModuleID = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string strModuleID = "";
         if (dtModuleID.Rows.Count != 0)
             strModuleID = dtModuleID.Rows[0]["mnu_id"].ToString();
@@ -69,12 +69,12 @@ public partial class DBEngine
                         opcmd.Parameters.AddWithValue("@Emails_Type", "N");
                         opcmd.Parameters.AddWithValue("@Emails_CompanyID", HttpContext.Current.Session["LastCompany"].ToString());
                         opcmd.Parameters.AddWithValue("@Emails_Segment", SegmentName);
-                        SqlParameter pAttachmentId = new SqlParameter("@result", SqlDbType.BigInt);
-                        pAttachmentId.Direction = ParameterDirection.Output;
-                        opcmd.Parameters.Add(pAttachmentId);
+                        SqlParameter pEmailId = new SqlParameter("@result", SqlDbType.BigInt);
+                        pEmailId.Direction = ParameterDirection.Output;
+                        opcmd.Parameters.Add(pEmailId);
                         opcmd.ExecuteNonQuery();
 
-                        string strid = pAttachmentId.Value.ToString();
+                        string strid = pEmailId.Value.ToString();
 
                         String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(ReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
@@ -96,9 +96,9 @@ public partial class DBEngine
 
         String HasAttch = "N";
         string URL = HttpContext.Current.Request.Url.ToString();
-        string[] sp = URL.ToString().Split('/');
+        string[] UrlParts = URL.ToString().Split('/');
         System.Data.DataTable dtModuleID;
-        dtModuleID = objengine.GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(sp[5].ToString().Split('?')[0]) + "%' and mnu_segmentid=(select seg_id from tbl_master_segment where seg_name='" + EscapeSqlLiteral(segment) + "')");
+        dtModuleID = objengine.GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].ToString().Split('?')[0]) + "%' and mnu_segmentid=(select seg_id from tbl_master_segment where seg_name='" + EscapeSqlLiteral(segment) + "')");
         string strModuleID = "";
         if (dtModuleID.Rows.Count != 0)
             strModuleID = dtModuleID.Rows[0]["mnu_id"].ToString();
@@ -146,12 +146,12 @@ public partial class DBEngine
                         opcmd.Parameters.AddWithValue("@Emails_Type", "N");
                         opcmd.Parameters.AddWithValue("@Emails_CompanyID", HttpContext.Current.Session["LastCompany"].ToString());
                         opcmd.Parameters.AddWithValue("@Emails_Segment", segment);
-                        SqlParameter pAttachmentId = new SqlParameter("@result", SqlDbType.BigInt);
-                        pAttachmentId.Direction = ParameterDirection.Output;
-                        opcmd.Parameters.Add(pAttachmentId);
+                        SqlParameter pEmailId = new SqlParameter("@result", SqlDbType.BigInt);
+                        pEmailId.Direction = ParameterDirection.Output;
+                        opcmd.Parameters.Add(pEmailId);
                         opcmd.ExecuteNonQuery();
 
-                        string strid = pAttachmentId.Value.ToString();
+                        string strid = pEmailId.Value.ToString();
 
                         String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(contactid) + "','" + EscapeSqlLiteral(ReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         objengine.InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
@@ -171,9 +171,9 @@ public partial class DBEngine
 
         String HasAttch = "N";
         string URL = HttpContext.Current.Request.Url.ToString();
-        string[] sp = URL.ToString().Split('/');
+        string[] UrlParts = URL.ToString().Split('/');
         System.Data.DataTable dtModuleID;
-        dtModuleID = objengine.GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(sp[5].ToString().Split('?')[0]) + "%' and mnu_segmentid=(select seg_id from tbl_master_segment where seg_name='" + EscapeSqlLiteral(segment) + "')");
+        dtModuleID = objengine.GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].ToString().Split('?')[0]) + "%' and mnu_segmentid=(select seg_id from tbl_master_segment where seg_name='" + EscapeSqlLiteral(segment) + "')");
         string strModuleID = "";
         if (dtModuleID.Rows.Count != 0)
             strModuleID = dtModuleID.Rows[0]["mnu_id"].ToString();
@@ -219,12 +219,12 @@ public partial class DBEngine
                         opcmd.Parameters.AddWithValue("@Emails_Type", "N");
                         opcmd.Parameters.AddWithValue("@Emails_CompanyID", HttpContext.Current.Session["LastCompany"].ToString());
                         opcmd.Parameters.AddWithValue("@Emails_Segment", SegmentName);
-                        SqlParameter pAttachmentId = new SqlParameter("@result", SqlDbType.BigInt);
-                        pAttachmentId.Direction = ParameterDirection.Output;
-                        opcmd.Parameters.Add(pAttachmentId);
+                        SqlParameter pEmailId = new SqlParameter("@result", SqlDbType.BigInt);
+                        pEmailId.Direction = ParameterDirection.Output;
+                        opcmd.Parameters.Add(pEmailId);
                         opcmd.ExecuteNonQuery();
 
-                        string strid = pAttachmentId.Value.ToString();
+                        string strid = pEmailId.Value.ToString();
 
                         String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         objengine.InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
@@ -244,9 +244,9 @@ public partial class DBEngine
 
         String HasAttch = "N";
         string URL = HttpContext.Current.Request.Url.ToString();
-        string[] sp = URL.ToString().Split('/');
+        string[] UrlParts = URL.ToString().Split('/');
         System.Data.DataTable dtModuleID;
-        dtModuleID = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(sp[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
+        dtModuleID = GetDataTable(" tbl_trans_menu ", "mnu_id ", " mnu_menuLink like '%" + EscapeSqlLiteral(UrlParts[5].Split('?')[0]) + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
         string strModuleID = "";
         if (dtModuleID.Rows.Count != 0)
             strModuleID = dtModuleID.Rows[0]["mnu_id"].ToString();
@@ -290,12 +290,12 @@ public partial class DBEngine
                         opcmd.Parameters.AddWithValue("@Emails_Type", "N");
                         opcmd.Parameters.AddWithValue("@Emails_CompanyID", HttpContext.Current.Session["LastCompany"].ToString());
                         opcmd.Parameters.AddWithValue("@Emails_Segment", SegmentName);
-                        SqlParameter pAttachmentId = new SqlParameter("@result", SqlDbType.BigInt);
-                        pAttachmentId.Direction = ParameterDirection.Output;
-                        opcmd.Parameters.Add(pAttachmentId);
+                        SqlParameter pEmailId = new SqlParameter("@result", SqlDbType.BigInt);
+                        pEmailId.Direction = ParameterDirection.Output;
+                        opcmd.Parameters.Add(pEmailId);
                         opcmd.ExecuteNonQuery();
 
-                        string strid = pAttachmentId.Value.ToString();
+                        string strid = pEmailId.Value.ToString();
 
                         String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(mailid) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                         InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
@@ -341,12 +341,12 @@ public partial class DBEngine
                             opcmd.Parameters.AddWithValue("@Emails_Type", "N");
                             opcmd.Parameters.AddWithValue("@Emails_CompanyID", HttpContext.Current.Session["LastCompany"].ToString());
                             opcmd.Parameters.AddWithValue("@Emails_Segment", SegmentName);
-                            SqlParameter pAttachmentId = new SqlParameter("@result", SqlDbType.BigInt);
-                            pAttachmentId.Direction = ParameterDirection.Output;
-                            opcmd.Parameters.Add(pAttachmentId);
+                            SqlParameter pEmailId = new SqlParameter("@result", SqlDbType.BigInt);
+                            pEmailId.Direction = ParameterDirection.Output;
+                            opcmd.Parameters.Add(pEmailId);
                             opcmd.ExecuteNonQuery();
 
-                            string strid = pAttachmentId.Value.ToString();
+                            string strid = pEmailId.Value.ToString();
 
                             String RECEPIENTS_ID = "'" + strid + "','" + EscapeSqlLiteral(branchContact) + "','" + EscapeSqlLiteral(ccReceiverEmailID) + "','TO','" + System.DateTime.Now.ToString("s") + "','P'";
                             InsurtFieldValue("Trans_EmailRecipients", "EmailRecipients_MainID,EmailRecipients_ContactLeadID,EmailRecipients_RecipientEmailID,EmailRecipients_RecipientType,EmailRecipients_SendDateTime,EmailRecipients_Status", RECEPIENTS_ID);
