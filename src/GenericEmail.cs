@@ -206,19 +206,19 @@ public class GenericEmail
 
         GenericXML oGenericXML = new GenericXML();
 
-        DataSet generistdDataSet = new DataSet();
-        DataSet generistdDataSetEmailRecipient = new DataSet();
-        DataSet generistdDataSetEmailAttachment = new DataSet();
+        DataSet emailsDataSet = new DataSet();
+        DataSet recipientsDataSet = new DataSet();
+        DataSet attachmentsDataSet = new DataSet();
 
         try
         {
            
-            generistdDataSet = oGenericXML.GetDataSet(path);
-            generistdDataSetEmailRecipient = oGenericXML.GetDataSet(pathEmailRecipient);
-            generistdDataSetEmailAttachment = oGenericXML.GetDataSet(pathEmailAttachment);
+            emailsDataSet = oGenericXML.GetDataSet(path);
+            recipientsDataSet = oGenericXML.GetDataSet(pathEmailRecipient);
+            attachmentsDataSet = oGenericXML.GetDataSet(pathEmailAttachment);
             string[] paraName = new string[3] { "EmailsXML", "RecipientsXML", "AttachmentsXML" };
             string[] paramType = new string[3] { "X", "X", "X" };
-            string[] paraValue = new string[3] { generistdDataSet.GetXml(), generistdDataSetEmailRecipient.GetXml(), generistdDataSetEmailAttachment.GetXml() };
+            string[] paraValue = new string[3] { emailsDataSet.GetXml(), recipientsDataSet.GetXml(), attachmentsDataSet.GetXml() };
 
             DataSet _dsInsert = new DataSet();
             _dsInsert = oGenericXML.Save_Records("Insert_Emails", paraName, paraValue, paramType);

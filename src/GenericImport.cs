@@ -21,11 +21,11 @@ public class GenericImport
     {
         string ConnectionString = string.Empty;
         string FileName = string.Empty;
-        string stype = "application/vnd.ms-excel";
-        string Contenttype2 = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
+        string XlsContentType = "application/vnd.ms-excel";
+        string XlsxContentType = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
         if (fileUpload.HasFile)
         {
-            if (fileUpload.PostedFile.ContentType == stype || fileUpload.PostedFile.ContentType == Contenttype2)
+            if (fileUpload.PostedFile.ContentType == XlsContentType || fileUpload.PostedFile.ContentType == XlsxContentType)
             {
                 try
                 {
