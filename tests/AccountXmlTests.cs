@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml;
 using Xunit;
 
-// J13: the system accounts written into the user's XML files under today's date node
+// the system accounts written into the user's XML files under today's date node
 public class AccountXmlTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

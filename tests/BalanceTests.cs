@@ -3,7 +3,7 @@ using System.Data;
 using System.Web.SessionState;
 using Xunit;
 
-// J14: closing (cl) and opening (op) balances of a main account, a sub-account or both, as the code's queries sum them
+// closing (cl) and opening (op) balances of a main account, a sub-account or both, as the code's queries sum them
 public class BalanceTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

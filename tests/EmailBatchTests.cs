@@ -3,7 +3,7 @@ using System.IO;
 using System.Web.SessionState;
 using Xunit;
 
-// J20: emails gathered in three XML files, then stored in one call to Insert_Emails
+// emails gathered in three XML files, then stored in one call to Insert_Emails
 public class EmailBatchTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

@@ -6,7 +6,7 @@ using System.Threading;
 using System.Web.SessionState;
 using Xunit;
 
-// J18: report emails queued in Trans_Emails with their recipients, from the page frmX.aspx of segment NSE-CM
+// report emails queued in Trans_Emails with their recipients, from the page frmX.aspx of segment NSE-CM
 public class EmailQueueTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-// J22: the server's date, in the styles a page asks for
+// the server's date, in the styles a page asks for
 public class GetDateTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

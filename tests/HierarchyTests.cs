@@ -2,7 +2,7 @@ using System.Configuration;
 using System.Data.SqlClient;
 using Xunit;
 
-// J10 and J11: who is under whom, which companies and branches are under which, on the tests' people
+// who is under whom, which companies and branches are under which, on the tests' people
 public class HierarchyTests
 {
     public HierarchyTests()

@@ -2,7 +2,7 @@ using System.IO;
 using DevExpress.Web.ASPxUploadControl;
 using Xunit;
 
-// J23: an uploaded Excel sheet is saved beside the site and read through the Jet/ACE OLE DB provider, a Windows component;
+// an uploaded Excel sheet is saved beside the site and read through the Jet/ACE OLE DB provider, a Windows component;
 // under Mono System.Data.OleDb is not implemented, so it stops at new OleDbConnection(...) before any provider is looked up,
 // returns null and deletes the saved upload
 public class ImportTests

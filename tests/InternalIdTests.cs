@@ -1,6 +1,6 @@
 using Xunit;
 
-// J4: the next internal id of a prefix, with 7, 3 and 5 digits
+// the next internal id of a prefix, with 7, 3 and 5 digits
 public class InternalIdTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

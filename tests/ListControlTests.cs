@@ -3,7 +3,7 @@ using System.Web.UI.WebControls;
 using DevExpress.Web.ASPxEditors;
 using Xunit;
 
-// J8: list controls filled from GetFieldValue's rows (column 0 the value, column 1 the text)
+// list controls filled from GetFieldValue's rows (column 0 the value, column 1 the text)
 public class ListControlTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

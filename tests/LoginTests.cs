@@ -3,7 +3,7 @@ using System.IO;
 using System.Web.SessionState;
 using Xunit;
 
-// J5: logging in and out
+// logging in and out
 public class LoginTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

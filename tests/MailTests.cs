@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// J21: mail sent by SMTP, through the stand-in that stubs/start brings up, which writes each message to stubs/smtp/mail
+// mail sent by SMTP, through the stand-in that stubs/start brings up, which writes each message to stubs/smtp/mail
 public class MailTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

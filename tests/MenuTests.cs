@@ -3,7 +3,7 @@ using System.Web.SessionState;
 using System.Web.UI.WebControls;
 using Xunit;
 
-// J7: the menu of the user's groups, and the names up a menu's chain
+// the menu of the user's groups, and the names up a menu's chain
 public class MenuTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml;
 using Xunit;
 
-// J12: messages written, archived to the user's XML file, and moved to the backup table
+// messages written, archived to the user's XML file, and moved to the backup table
 public class MessageTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

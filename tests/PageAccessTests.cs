@@ -2,7 +2,7 @@ using System.Data;
 using System.Web.SessionState;
 using Xunit;
 
-// J6: which pages the user's groups may open
+// which pages the user's groups may open
 public class PageAccessTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

@@ -1,7 +1,7 @@
 using System.Data;
 using Xunit;
 
-// J3: stored procedures; the procedures that db/ does not need are the test's own
+// stored procedures; the procedures that db/ does not need are the test's own
 public class ProcedureTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

@@ -2,7 +2,7 @@ using System.Data;
 using System.Data.SqlClient;
 using Xunit;
 
-// J1: reading rows
+// reading rows
 public class ReadRowsTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

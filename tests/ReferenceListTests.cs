@@ -2,7 +2,7 @@ using System.Data;
 using System.Linq;
 using Xunit;
 
-// J15 and J16: the companies on each exchange segment, and the product lists of a segment
+// the companies on each exchange segment, and the product lists of a segment
 public class ReferenceListTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

@@ -1,7 +1,7 @@
 using System.Web.UI.WebControls;
 using Xunit;
 
-// J9: a form built from the section table
+// a form built from the section table
 public class SectionFormTests
 {
     [Fact]

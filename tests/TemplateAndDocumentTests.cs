@@ -1,7 +1,7 @@
 using System.Data;
 using Xunit;
 
-// J19: an email from a template with #...# words; J17: signed documents stored for mailing
+// an email from a template with #...# words; signed documents stored for mailing
 public class TemplateAndDocumentTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

@@ -1,6 +1,6 @@
 using Xunit;
 
-// J22: the helpers for dates and text that need no database
+// the helpers for dates and text that need no database
 public class TextAndDateTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);

@@ -1,6 +1,6 @@
 using Xunit;
 
-// J2: writing rows
+// writing rows
 public class WriteRowsTests
 {
     private readonly DBEngine oDBEngine = new DBEngine(null);
