@@ -442,49 +442,49 @@ public partial class DBEngine
                         Referencekeyfirsttime.InnerText = dt1.Rows[jk]["SubAccount_ReferenceID"].ToString().Trim();
                         nodeFirstTime.AppendChild(Referencekeyfirsttime);
 
-                        XmlElement AccountTypefirstTime = myDocumentFirstTime.CreateElement("SubAccount_MainAcReferenceID");
-                        AccountTypefirstTime.InnerText = dt1.Rows[jk]["SubAccount_MainAcReferenceID"].ToString().Trim();
-                        nodeFirstTime.AppendChild(AccountTypefirstTime);
+                        XmlElement MainAcReferenceIDfirstTime = myDocumentFirstTime.CreateElement("SubAccount_MainAcReferenceID");
+                        MainAcReferenceIDfirstTime.InnerText = dt1.Rows[jk]["SubAccount_MainAcReferenceID"].ToString().Trim();
+                        nodeFirstTime.AppendChild(MainAcReferenceIDfirstTime);
 
-                        XmlElement BankCashTypefirstTime = myDocumentFirstTime.CreateElement("SubAccount_Code");
-                        BankCashTypefirstTime.InnerText = dt1.Rows[jk]["SubAccount_Code"].ToString().Trim();
-                        nodeFirstTime.AppendChild(BankCashTypefirstTime);
+                        XmlElement CodefirstTime = myDocumentFirstTime.CreateElement("SubAccount_Code");
+                        CodefirstTime.InnerText = dt1.Rows[jk]["SubAccount_Code"].ToString().Trim();
+                        nodeFirstTime.AppendChild(CodefirstTime);
 
-                        XmlElement BankAccountTypefirstTime = myDocumentFirstTime.CreateElement("SubAccount_Name");
-                        BankAccountTypefirstTime.InnerText = dt1.Rows[jk]["SubAccount_Name"].ToString().Trim();
-                        nodeFirstTime.AppendChild(BankAccountTypefirstTime);
+                        XmlElement NamefirstTime = myDocumentFirstTime.CreateElement("SubAccount_Name");
+                        NamefirstTime.InnerText = dt1.Rows[jk]["SubAccount_Name"].ToString().Trim();
+                        nodeFirstTime.AppendChild(NamefirstTime);
 
-                        XmlElement ExchangeSegmentfirsttime = myDocumentFirstTime.CreateElement("SubAccount_IsTDS");
-                        ExchangeSegmentfirsttime.InnerText = dt1.Rows[jk]["SubAccount_IsTDS"].ToString().Trim();
-                        nodeFirstTime.AppendChild(ExchangeSegmentfirsttime);
+                        XmlElement IsTDSfirsttime = myDocumentFirstTime.CreateElement("SubAccount_IsTDS");
+                        IsTDSfirsttime.InnerText = dt1.Rows[jk]["SubAccount_IsTDS"].ToString().Trim();
+                        nodeFirstTime.AppendChild(IsTDSfirsttime);
 
-                        XmlElement AccountCodefirstTime = myDocumentFirstTime.CreateElement("SubAccount_TDSRate");
-                        AccountCodefirstTime.InnerText = dt1.Rows[jk]["SubAccount_TDSRate"].ToString().Trim();
-                        nodeFirstTime.AppendChild(AccountCodefirstTime);
+                        XmlElement TDSRatefirstTime = myDocumentFirstTime.CreateElement("SubAccount_TDSRate");
+                        TDSRatefirstTime.InnerText = dt1.Rows[jk]["SubAccount_TDSRate"].ToString().Trim();
+                        nodeFirstTime.AppendChild(TDSRatefirstTime);
 
-                        XmlElement AccountGroupfirsttime = myDocumentFirstTime.CreateElement("SubAccount_IsFBT");
-                        AccountGroupfirsttime.InnerText = dt1.Rows[jk]["SubAccount_IsFBT"].ToString().Trim();
-                        nodeFirstTime.AppendChild(AccountGroupfirsttime);
+                        XmlElement IsFBTfirsttime = myDocumentFirstTime.CreateElement("SubAccount_IsFBT");
+                        IsFBTfirsttime.InnerText = dt1.Rows[jk]["SubAccount_IsFBT"].ToString().Trim();
+                        nodeFirstTime.AppendChild(IsFBTfirsttime);
 
-                        XmlElement Namefirsttime = myDocumentFirstTime.CreateElement("SubAccount_FBTRate");
-                        Namefirsttime.InnerText = dt1.Rows[jk]["SubAccount_FBTRate"].ToString().Trim();
-                        nodeFirstTime.AppendChild(Namefirsttime);
+                        XmlElement FBTRatefirsttime = myDocumentFirstTime.CreateElement("SubAccount_FBTRate");
+                        FBTRatefirsttime.InnerText = dt1.Rows[jk]["SubAccount_FBTRate"].ToString().Trim();
+                        nodeFirstTime.AppendChild(FBTRatefirsttime);
 
-                        XmlElement BankAcNumberfirsttime = myDocumentFirstTime.CreateElement("SubAccount_RateOfInterest");
-                        BankAcNumberfirsttime.InnerText = dt1.Rows[jk]["SubAccount_RateOfInterest"].ToString().Trim();
-                        nodeFirstTime.AppendChild(BankAcNumberfirsttime);
+                        XmlElement RateOfInterestfirsttime = myDocumentFirstTime.CreateElement("SubAccount_RateOfInterest");
+                        RateOfInterestfirsttime.InnerText = dt1.Rows[jk]["SubAccount_RateOfInterest"].ToString().Trim();
+                        nodeFirstTime.AppendChild(RateOfInterestfirsttime);
 
-                        XmlElement Subledgerfirsttime = myDocumentFirstTime.CreateElement("SubAccount_ContactID");
-                        Subledgerfirsttime.InnerText = dt1.Rows[jk]["SubAccount_ContactID"].ToString().Trim();
-                        nodeFirstTime.AppendChild(Subledgerfirsttime);
+                        XmlElement ContactIDfirsttime = myDocumentFirstTime.CreateElement("SubAccount_ContactID");
+                        ContactIDfirsttime.InnerText = dt1.Rows[jk]["SubAccount_ContactID"].ToString().Trim();
+                        nodeFirstTime.AppendChild(ContactIDfirsttime);
 
-                        XmlElement Naturefirsttime = myDocumentFirstTime.CreateElement("CreateDate");
-                        Naturefirsttime.InnerText = dt1.Rows[jk]["CreateDate"].ToString().Trim();
-                        nodeFirstTime.AppendChild(Naturefirsttime);
-
-                        XmlElement CreateDatefirsttime = myDocumentFirstTime.CreateElement("CreateUser");
-                        CreateDatefirsttime.InnerText = dt1.Rows[jk]["CreateUser"].ToString().Trim();
+                        XmlElement CreateDatefirsttime = myDocumentFirstTime.CreateElement("CreateDate");
+                        CreateDatefirsttime.InnerText = dt1.Rows[jk]["CreateDate"].ToString().Trim();
                         nodeFirstTime.AppendChild(CreateDatefirsttime);
+
+                        XmlElement CreateUserfirsttime = myDocumentFirstTime.CreateElement("CreateUser");
+                        CreateUserfirsttime.InnerText = dt1.Rows[jk]["CreateUser"].ToString().Trim();
+                        nodeFirstTime.AppendChild(CreateUserfirsttime);
 
 
 
@@ -511,49 +511,49 @@ public partial class DBEngine
                         Referencekeytime.InnerText = dt1.Rows[jk]["SubAccount_ReferenceID"].ToString().Trim();
                         firsttime.AppendChild(Referencekeytime);
 
-                        XmlElement AccountTypetime = XmlDoc.CreateElement("SubAccount_MainAcReferenceID");
-                        AccountTypetime.InnerText = dt1.Rows[jk]["SubAccount_MainAcReferenceID"].ToString().Trim();
-                        firsttime.AppendChild(AccountTypetime);
+                        XmlElement MainAcReferenceIDtime = XmlDoc.CreateElement("SubAccount_MainAcReferenceID");
+                        MainAcReferenceIDtime.InnerText = dt1.Rows[jk]["SubAccount_MainAcReferenceID"].ToString().Trim();
+                        firsttime.AppendChild(MainAcReferenceIDtime);
 
-                        XmlElement BankCashTypetime = XmlDoc.CreateElement("SubAccount_Code");
-                        BankCashTypetime.InnerText = dt1.Rows[jk]["SubAccount_Code"].ToString().Trim();
-                        firsttime.AppendChild(BankCashTypetime);
+                        XmlElement Codetime = XmlDoc.CreateElement("SubAccount_Code");
+                        Codetime.InnerText = dt1.Rows[jk]["SubAccount_Code"].ToString().Trim();
+                        firsttime.AppendChild(Codetime);
 
-                        XmlElement BankAccountTypetime = XmlDoc.CreateElement("SubAccount_Name");
-                        BankAccountTypetime.InnerText = dt1.Rows[jk]["SubAccount_Name"].ToString().Trim();
-                        firsttime.AppendChild(BankAccountTypetime);
-
-                        XmlElement ExchangeSegmenttime = XmlDoc.CreateElement("SubAccount_IsTDS");
-                        ExchangeSegmenttime.InnerText = dt1.Rows[jk]["SubAccount_IsTDS"].ToString().Trim();
-                        firsttime.AppendChild(ExchangeSegmenttime);
-
-                        XmlElement AccountCodetime = XmlDoc.CreateElement("SubAccount_TDSRate");
-                        AccountCodetime.InnerText = dt1.Rows[jk]["SubAccount_TDSRate"].ToString().Trim();
-                        firsttime.AppendChild(AccountCodetime);
-
-                        XmlElement AccountGrouptime = XmlDoc.CreateElement("SubAccount_IsFBT");
-                        AccountGrouptime.InnerText = dt1.Rows[jk]["SubAccount_IsFBT"].ToString().Trim();
-                        firsttime.AppendChild(AccountGrouptime);
-
-                        XmlElement Nametime = XmlDoc.CreateElement("SubAccount_FBTRate");
-                        Nametime.InnerText = dt1.Rows[jk]["SubAccount_FBTRate"].ToString().Trim();
+                        XmlElement Nametime = XmlDoc.CreateElement("SubAccount_Name");
+                        Nametime.InnerText = dt1.Rows[jk]["SubAccount_Name"].ToString().Trim();
                         firsttime.AppendChild(Nametime);
 
-                        XmlElement BankAcNumbertime = XmlDoc.CreateElement("SubAccount_RateOfInterest");
-                        BankAcNumbertime.InnerText = dt1.Rows[jk]["SubAccount_RateOfInterest"].ToString().Trim();
-                        firsttime.AppendChild(BankAcNumbertime);
+                        XmlElement IsTDStime = XmlDoc.CreateElement("SubAccount_IsTDS");
+                        IsTDStime.InnerText = dt1.Rows[jk]["SubAccount_IsTDS"].ToString().Trim();
+                        firsttime.AppendChild(IsTDStime);
 
-                        XmlElement Subledgertime = XmlDoc.CreateElement("SubAccount_ContactID");
-                        Subledgertime.InnerText = dt1.Rows[jk]["SubAccount_ContactID"].ToString().Trim();
-                        firsttime.AppendChild(Subledgertime);
+                        XmlElement TDSRatetime = XmlDoc.CreateElement("SubAccount_TDSRate");
+                        TDSRatetime.InnerText = dt1.Rows[jk]["SubAccount_TDSRate"].ToString().Trim();
+                        firsttime.AppendChild(TDSRatetime);
 
-                        XmlElement Naturetime = XmlDoc.CreateElement("CreateDate");
-                        Naturetime.InnerText = dt1.Rows[jk]["CreateDate"].ToString().Trim();
-                        firsttime.AppendChild(Naturetime);
+                        XmlElement IsFBTtime = XmlDoc.CreateElement("SubAccount_IsFBT");
+                        IsFBTtime.InnerText = dt1.Rows[jk]["SubAccount_IsFBT"].ToString().Trim();
+                        firsttime.AppendChild(IsFBTtime);
 
-                        XmlElement CreateDatetime = XmlDoc.CreateElement("CreateUser");
-                        CreateDatetime.InnerText = dt1.Rows[jk]["CreateUser"].ToString().Trim();
+                        XmlElement FBTRatetime = XmlDoc.CreateElement("SubAccount_FBTRate");
+                        FBTRatetime.InnerText = dt1.Rows[jk]["SubAccount_FBTRate"].ToString().Trim();
+                        firsttime.AppendChild(FBTRatetime);
+
+                        XmlElement RateOfInteresttime = XmlDoc.CreateElement("SubAccount_RateOfInterest");
+                        RateOfInteresttime.InnerText = dt1.Rows[jk]["SubAccount_RateOfInterest"].ToString().Trim();
+                        firsttime.AppendChild(RateOfInteresttime);
+
+                        XmlElement ContactIDtime = XmlDoc.CreateElement("SubAccount_ContactID");
+                        ContactIDtime.InnerText = dt1.Rows[jk]["SubAccount_ContactID"].ToString().Trim();
+                        firsttime.AppendChild(ContactIDtime);
+
+                        XmlElement CreateDatetime = XmlDoc.CreateElement("CreateDate");
+                        CreateDatetime.InnerText = dt1.Rows[jk]["CreateDate"].ToString().Trim();
                         firsttime.AppendChild(CreateDatetime);
+
+                        XmlElement CreateUsertime = XmlDoc.CreateElement("CreateUser");
+                        CreateUsertime.InnerText = dt1.Rows[jk]["CreateUser"].ToString().Trim();
+                        firsttime.AppendChild(CreateUsertime);
 
                         string pathToCollectCatalog = HttpContext.Current.Server.MapPath("~/Documents/ Sub " + HttpContext.Current.Session["userid"].ToString() + ".xml");
 
