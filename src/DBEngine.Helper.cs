@@ -409,26 +409,19 @@ public partial class DBEngine
             {
                 if (i != 0 && i != stringitem.Length - 1)
                 {
-                    char chr1 = stringitem[i + 1];
-                    if ((chr1.ToString() != ","))
+                    if ((stringitem[i + 1].ToString() != ","))
                     {
-                        char chr2 = stringitem[i - 1];
-                        if ((chr2.ToString() != ","))
+                        if ((stringitem[i - 1].ToString() != ","))
                         {
-                            char chr3 = stringitem[i + 1];
-                            if ((chr3.ToString() != "="))
+                            if ((stringitem[i + 1].ToString() != "="))
                             {
-                                char chr4 = stringitem[i - 1];
-                                if ((chr4.ToString() != "="))
+                                if ((stringitem[i - 1].ToString() != "="))
                                 {
-                                    char chr5 = stringitem[i + 1];
-                                    if ((chr5.ToString() != "'"))
+                                    if ((stringitem[i + 1].ToString() != "'"))
                                     {
-                                        char chr6 = stringitem[i - 1];
-                                        if ((chr6.ToString() != "'"))
+                                        if ((stringitem[i - 1].ToString() != "'"))
                                         {
-                                            char chr7 = stringitem[i + 1];
-                                            if ((chr7.ToString() != " "))
+                                            if ((stringitem[i + 1].ToString() != " "))
                                             {
                                                 if ((stringitem[i - 1].ToString() != " "))
                                                 {
