@@ -41,7 +41,7 @@ public partial class DBEngine
 
 
                 string emp = System.Web.HttpContext.Current.Session["usercontactID"].ToString();
-                DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + @emp + "' and emp_effectiveuntil is null)");
+                DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + emp + "' and emp_effectiveuntil is null)");
                 string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string Segment = dtSeg.Rows[0]["seg_name"].ToString();
@@ -90,7 +90,7 @@ public partial class DBEngine
                 {
 
                     string emp = System.Web.HttpContext.Current.Session["usercontactID"].ToString();
-                    DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + @emp + "' and emp_effectiveuntil is null)");
+                    DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + emp + "' and emp_effectiveuntil is null)");
                     string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                     DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                     string Segment = dtSeg.Rows[0]["seg_name"].ToString();
@@ -172,7 +172,7 @@ public partial class DBEngine
                 mailid = dt_email.Rows[0]["gpm_emailid"].ToString();
 
                 string emp = System.Web.HttpContext.Current.Session["usercontactID"].ToString();
-                DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + @emp + "' and emp_effectiveuntil is null)");
+                DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + emp + "' and emp_effectiveuntil is null)");
                 string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string Segment = dtSeg.Rows[0]["seg_name"].ToString();
@@ -222,7 +222,7 @@ public partial class DBEngine
                 {
 
                     string emp = System.Web.HttpContext.Current.Session["usercontactID"].ToString();
-                    DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + @emp + "' and emp_effectiveuntil is null)");
+                    DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + emp + "' and emp_effectiveuntil is null)");
                     string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                     DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                     string Segment = dtSeg.Rows[0]["seg_name"].ToString();
@@ -302,7 +302,7 @@ public partial class DBEngine
             if (useremail != "")
             {
                 string emp = System.Web.HttpContext.Current.Session["usercontactID"].ToString();
-                DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + @emp + "' and emp_effectiveuntil is null)");
+                DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + emp + "' and emp_effectiveuntil is null)");
                 string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string Segment = dtSeg.Rows[0]["seg_name"].ToString();
@@ -381,7 +381,7 @@ public partial class DBEngine
             if (useremail != "")
             {
                 string emp = System.Web.HttpContext.Current.Session["usercontactID"].ToString();
-                DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + @emp + "' and emp_effectiveuntil is null)");
+                DataTable dt_org = GetDataTable(" tbl_master_company  ", "*", "cmp_id=(select emp_organization from tbl_trans_employeectc where emp_cntId='" + emp + "' and emp_effectiveuntil is null)");
                 string intarnalid = dt_org.Rows[0]["cmp_internalid"].ToString();
                 DataTable dtSeg = GetDataTable(" tbl_master_segment  ", "*", "seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString() + "'");
                 string Segment = dtSeg.Rows[0]["seg_name"].ToString();
