@@ -457,7 +457,6 @@ public partial class DBEngine
         if (listItems[0, 0] != "n")
         {
             int Rows = listItems.GetLength(0);
-            int Columns = listItems.GetLength(1);
 
             for (int i = 0; i < Rows; i++)
             {
@@ -472,7 +471,6 @@ public partial class DBEngine
         if (listItems[0, 0] != "n")
         {
             int Rows = listItems.GetLength(0);
-            int Columns = listItems.GetLength(1);
 
             if (ZeroPositionItem == true)
             {
@@ -494,7 +492,6 @@ public partial class DBEngine
         if (listItems[0, 0] != "n")
         {
             int Rows = listItems.GetLength(0);
-            int Columns = listItems.GetLength(1);
             if (ZeroPosition_All == "All")
             {
                 string[,] PositionItems = new string[1, 2];
@@ -515,7 +512,6 @@ public partial class DBEngine
         if (listItems[0, 0] != "n")
         {
             int Rows = listItems.GetLength(0);
-            int Columns = listItems.GetLength(1);
 
             if (ZeroPositionItem == true)
             {
@@ -537,7 +533,6 @@ public partial class DBEngine
         if (listItems[0, 0] != "n")
         {
             int Rows = listItems.GetLength(0);
-            int Columns = listItems.GetLength(1);
             if (ZeroPosition_All == "All")
             {
                 string[,] PositionItems = new string[1, 2];
@@ -558,7 +553,6 @@ public partial class DBEngine
         if (listItems[0, 0] != "n")
         {
             int Rows = listItems.GetLength(0);
-            int Columns = listItems.GetLength(1);
 
             for (int i = 0; i < Rows; i++)
             {
@@ -572,7 +566,6 @@ public partial class DBEngine
         if (listItems[0, 0] != "n")
         {
             int Rows = listItems.GetLength(0);
-            int Columns = listItems.GetLength(1);
 
             if (All_Selection == "All")
             {
@@ -591,7 +584,6 @@ public partial class DBEngine
 
         ComboBox.Items.Clear();
         int Rows = listItems.GetLength(0);
-        int Columns = listItems.GetLength(1);
 
         for (int i = 0; i < Rows; i++)
         {
@@ -783,7 +775,6 @@ public partial class DBEngine
         if (dtuser.Rows.Count != 0)
         {
             temp = getUser(dtuser.Rows[0][0].ToString(), temp);
-            string EmpContactId = dtuser.Rows[0][1].ToString();
             actual = "";
         }
         if (temp != "")
@@ -849,7 +840,6 @@ public partial class DBEngine
         if (dtuser.Rows.Count != 0)
         {
             temp = getUser(dtuser.Rows[0][0].ToString(), temp);
-            string EmpContactId = dtuser.Rows[0][1].ToString();
             actual = "";
         }
         if (temp != "")
@@ -887,7 +877,6 @@ public partial class DBEngine
         if (dtuser.Rows.Count != 0)
         {
             temp = getUser(dtuser.Rows[0][0].ToString(), temp);
-            string EmpContactId = dtuser.Rows[0][1].ToString();
             actual = "";
         }
         if (temp != "")

@@ -59,7 +59,6 @@ using System.Data.SqlClient;
             if (oDS.Rows.Count != 0)
             {
                 temp = getUser(oDS.Rows[0][0].ToString(), temp, oSqlConnection) + oDS.Rows[0][0].ToString();
-                string emp_cntId = oDS.Rows[0][1].ToString();
                 actual = "";
             }
             oDS.Dispose();
@@ -88,7 +87,6 @@ using System.Data.SqlClient;
             if (oDS.Rows.Count != 0)
             {
                 temp = getUser(oDS.Rows[0][0].ToString(), temp, oSqlConnection,BranchId,companyid) + oDS.Rows[0][0].ToString();
-                string emp_cntId = oDS.Rows[0][1].ToString();
                 actual = "";
             }
             oDS.Dispose();
