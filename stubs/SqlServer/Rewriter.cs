@@ -1,7 +1,6 @@
 // Part of the SQL Server stand-in: rewrites the T-SQL that PostgreSQL can't take as it is (TOP n, [name],
 // CONVERT with a style, DATEADD/DATEDIFF's unit, a number run into a word, @parameters, '' compared
-// with a date, varbinary's length) into
-// PostgreSQL. What PostgreSQL can be taught instead is in compat.sql.
+// with a date, varbinary's length) into PostgreSQL. What PostgreSQL can be taught instead is in compat.sql.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
