@@ -39,6 +39,11 @@ public partial class DBEngine
     }
 
    
+    private static string EscapeSqlLiteral(string value)
+    {
+        return value == null ? null : value.Replace("'", "''");
+    }
+
     public void GetConnection()
     {
         

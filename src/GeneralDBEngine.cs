@@ -11,11 +11,6 @@ using System.Windows.Forms;
 public partial class DBEngine
 {
 
-    private static string EscapeSqlLiteral(string value)
-    {
-        return value == null ? null : value.Replace("'", "''");
-    }
-
     public bool SendReportSt2(string emailbdy, string contactid, string billdate, string Subject)
     {
         String HasAttch = "N";
